@@ -1,0 +1,25 @@
+using System.Drawing;
+
+namespace BELNEREN.Core.Extensions
+{
+	public static class BitmapExtensions
+	{
+		public static void DrawText(this Bitmap bitmap, float x, float y, string text, Color color)
+		{
+			if (bitmap == null || bitmap.Size.IsEmpty) return;
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				g.DrawString(text, new Font("Arial", 12), new SolidBrush(color), x, y);
+			}
+		}
+
+		public static void DrawText(this Image bitmap, float x, float y, string text, Color color)
+		{
+			if (bitmap == null || bitmap.Size.IsEmpty) return;
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				g.DrawString(text, new Font("Arial", 12), new SolidBrush(color), x, y);
+			}
+		}
+	}
+}

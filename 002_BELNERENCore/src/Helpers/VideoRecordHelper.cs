@@ -1,0 +1,80 @@
+using BELNEREN.Core.Interfaces;
+using Emgu.CV;
+using Emgu.CV.CvEnum;
+using System;
+using System.Drawing;
+using System.Threading.Tasks;
+
+namespace BELNEREN.Core.Helpers
+{
+    public static class VideoRecordHelper
+    {
+        public static bool IsRecord { get; private set; }
+        private static VideoWriter writer;
+        /// <summary>
+        /// Any running recording is stopped first. IsRecord is set before the writer exists, and
+        /// frames that arrive in between are skipped by the null writer check.
+        /// </summary>
+        public static async void Start(string filePath, Size size)
+        {
+            if (IsRecord)
+                Stop();
+            try
+            {
+                IsRecord = true;
+                await Task.Run(() =>
+                {
+                    // Codec code -1, 10 frames per second, colour frames of the given size.
+                    writer = new VideoWriter(filePath, -1, 10, size, true);
+                });
+            }
+            catch (Exception exc)
+            {
+                DebugLogHelper.LogException(exc);
+                IsRecord = false;
+            }
+        }
+
+        public static async void Stop()
+        {
+            if (!IsRecord) return;
+            IsRecord = false;
+            await Task.Run(() =>
+            {
+                if (writer != null)
+                {
+                    writer.Dispose();
+                    writer = null;
+                }
+            });
+        }
+
+        private static bool writing = false;
+
+        public static async void TryAddFrame(IImage image)
+        {
+            try
+            {
+                if (IsRecord && writer != null)
+                {
+                    // A frame that arrives while the previous one is still being written is
+                    // dropped, not queued.
+                    if(!writing)
+                    {
+                        writing = true;
+                        await Task.Run(() =>
+                        {
+                            image.WriteToVideo(writer);
+                        });
+                        writing = false;
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
+                writing = false;
+                DebugLogHelper.LogException(exc);
+            }
+        }
+    }
+}

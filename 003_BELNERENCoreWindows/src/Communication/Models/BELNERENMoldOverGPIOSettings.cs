@@ -1,0 +1,32 @@
+using BELNEREN.Core.Windows.Communication.Enums;
+
+namespace BELNEREN.Core.Windows.Communication.Models
+{
+    public class BELNERENMoldOverGPIOSettings
+    {
+        public string BitText0 { get; set; } = "0";
+        public string BitText1 { get; set; } = "1";
+        public string BitText2 { get; set; } = "2";
+        public string BitText3 { get; set; } = "3";
+        public string BitText4 { get; set; } = "4";
+        public string BitText5 { get; set; } = "5";
+        public string BitText6 { get; set; } = "6";
+        public string BitText7 { get; set; } = "7";
+        public string StandbyModePsw { get; set; } = "";
+        public int DelayBeforeCompareMoldRole { get; set; } = 500;
+        public int DelayBeforeComparePartRole { get; set; } = 500;
+        /// <summary>
+        /// Mold and part checks use separate role numbers, 1 and 2 by default, each with its own
+        /// compare delay.
+        /// </summary>
+        public int MoldRoleNumber { get; set; } = 1;
+        public int PartRoleNumber { get; set; } = 2;
+        /// <summary>
+        /// Bit index used to switch the infrared lighting, defaulting to 7, the last of the eight
+        /// labelled bits.
+        /// </summary>
+        public int IRLedGPIOBit { get; set; } = 7;
+        public MoldModel Model { get; set; }
+        public bool EnableMaintenanceMode { get; set; }
+    }
+}

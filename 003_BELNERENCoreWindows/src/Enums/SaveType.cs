@@ -1,0 +1,11 @@
+namespace BELNEREN.Core.Windows.Enums
+{
+    public enum SaveType
+    {
+        /// <summary>
+        /// All saves every result; WithErrors saves only failed ones.
+        /// </summary>
+        All,
+        WithErrors
+    }
+}

@@ -1,0 +1,26 @@
+namespace BELNEREN.Core.Windows.Extensions
+{
+    public static class ObjectExtensions
+    {
+        /// <summary>
+        /// Objeyi Json olarak serilize eder.
+        /// Geri dödüş degeri string olarak gelir (serilize edilmiş)
+        /// </summary>
+        public static string ToJson(this object o)
+        {
+            // Any serialization exception yields null, so callers must treat null as failure as
+            // well as a null input.
+            try
+            {
+                var r = Newtonsoft.Json.JsonConvert.SerializeObject(o);              
+                return r;
+            }
+            catch
+            {
+
+            }
+            return null;
+        }
+
+    }
+}
