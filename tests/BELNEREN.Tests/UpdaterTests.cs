@@ -1,0 +1,153 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Ionic.Zip;
+using Updater.Busineslogic;
+using Xunit;
+
+namespace BELNEREN.Tests
+{
+    /// <summary>A listener on 127.0.0.1 serving an update XML and its package, as the update server does.</summary>
+    public sealed class UpdateServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        public string Url { get; }
+        public byte[] Zip { get; }
+
+        public UpdateServer(string role = "2.1.5.0.0.0")
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = $"http://127.0.0.1:{port}/";
+            using (var zip = new ZipFile())
+            using (var ms = new MemoryStream())
+            {
+                zip.AddEntry("BELNEREN.txt", "new program");
+                zip.AddEntry("data/settings.ini", "cfg");
+                zip.Save(ms);
+                Zip = ms.ToArray();
+            }
+            string xml = "<update><add key=\"updated_version\" value=\"4\" />" +
+                         $"<add key=\"updated_files_path\" value=\"{Url}update.zip\" />" +
+                         $"<add key=\"apply_update_role\" value=\"{role}\" /></update>";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch { return; }
+                    byte[] body = ctx.Request.Url.AbsolutePath.EndsWith(".zip") ? Zip : Encoding.UTF8.GetBytes(xml);
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            });
+        }
+
+        public void Dispose() => listener.Close();
+    }
+
+    public class UpdaterTests
+    {
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "belneren-upd-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact] // U1: settings from the .config, messages in the language of the `tr` setting (Ar in this config)
+        public void AppManagerReadsSettingsAndGivesMessagesInConfiguredLanguage()
+        {
+            Assert.Equal(Language.Ar, AppManager.Language);
+            Assert.Equal("3", AppManager.LocalVersion);
+            Assert.Equal("updates/package.zip", AppManager.DownloadedFilesPath);
+            Assert.Equal("تم التحديث.", AppManager.UpdatedMsg);
+            Assert.Equal("لديك آخر اصدار.", AppManager.YouHaveLastUpdateMsg);
+        }
+
+        [Fact] // U2: the update XML read over HTTP and parsed
+        public async Task HttpFileReaderAndXMLManagerReadTheUpdateXml()
+        {
+            using (var server = new UpdateServer())
+            {
+                string content = await new HttpFileReader(server.Url + "update.xml").ReadFileContent();
+                var xml = new XMLManager(content, true);
+                Assert.Equal("4", xml.UpdatedVersion);
+                Assert.Equal(server.Url + "update.zip", xml.UpdatedFilesHttpPath);
+                Assert.Equal("2.1.5.0.0.0", xml.UpdateRole);
+            }
+        }
+
+        [Theory] // U3: each role type, and a malformed role that falls back to "0.0.0.0.0.0" and always applies
+        [InlineData("1.3.0.0.0.0", "3", true)]
+        [InlineData("1.3.0.0.0.0", "4", false)]
+        [InlineData("2.1.5.0.0.0", "3", true)]
+        [InlineData("2.1.5.0.0.0", "5", false)]
+        [InlineData("3.2.0.0.0.0", "3", true)]
+        [InlineData("3.2.0.0.0.0", "2", false)]
+        [InlineData("4.4.0.0.0.0", "3", true)]
+        [InlineData("4.4.0.0.0.0", "4", false)]
+        [InlineData("2.1.5", "9", true)]
+        [InlineData("", "9", true)]
+        public void RoleManagerAppliesRoleRules(string role, string version, bool applies)
+        {
+            Assert.Equal(applies, new RoleManager(role).IsApplayRole(version));
+        }
+
+        [Fact] // U4: the package downloaded and extracted
+        public async Task FileDownloaderAndZipFileExtractorFetchThePackage()
+        {
+            string dir = TempDir();
+            using (var server = new UpdateServer())
+            {
+                string zip = Path.Combine(dir, "down", "package.zip");
+                await FileDownloader.DownloadFile(server.Url + "update.zip", zip);
+                Assert.Equal(server.Zip, File.ReadAllBytes(zip));
+
+                string target = Path.Combine(dir, "extracted");
+                ZipFileExtractor.Extract(zip, target);
+                Assert.Equal("new program", File.ReadAllText(Path.Combine(target, "BELNEREN.txt")));
+                Assert.Equal("cfg", File.ReadAllText(Path.Combine(target, "data", "settings.ini")));
+            }
+        }
+
+        [Fact] // U1–U4 as the updater runs them: Turkish messages, SetSetting writes the new version into the program's .config
+        public void UpdaterExampleUpdatesAndWritesItsSetting()
+        {
+            string dir = TempDir();
+            string source = Path.GetDirectoryName(typeof(UpdaterTests).Assembly.Location);
+            foreach (var name in new[] { "Updater.Example.exe", "Updater.Busineslogic.dll", "DotNetZip.dll" })
+            {
+                File.Copy(Path.Combine(source, name), Path.Combine(dir, name));
+            }
+            string config = Path.Combine(dir, "Updater.Example.exe.config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(source, "Updater.Example.exe.config")).Replace("\"En\"", "\"Tr\""));
+
+            using (var server = new UpdateServer())
+            {
+                var start = new ProcessStartInfo("mono", $"Updater.Example.exe {server.Url}update.xml")
+                {
+                    WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8
+                };
+                using (var process = Process.Start(start))
+                {
+                    string output = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                    Assert.Contains("Dosyalar ayıklanıyor...", output);
+                    Assert.Contains("GÜNCELLENMİŞ.", output);
+                }
+            }
+            Assert.True(File.Exists(Path.Combine(dir, "updates", "extracted", "BELNEREN.txt")));
+            Assert.Contains("key=\"local_version\" value=\"4\"", File.ReadAllText(config));
+        }
+    }
+}
