@@ -1,0 +1,521 @@
+// Stand-in for the IDS uEye .NET interface (uEyeDotNet.dll): uEye.Camera with the members
+// UEyeCameraCapture calls. It simulates one camera (no IDS driver or device is needed): after
+// Acquisition.Capture it writes a test pattern (gradient and a moving bright square) into the
+// image memory ten times a second, in the pixel format it reports, and raises EventFrame.
+// Parameter.Load reads the simulated camera's settings from init.ini when that file exists
+// (Width, Height, ColorMode=<uEye.Defines.ColorMode name>); Parameter.Save writes them there.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using uEye.Defines;
+using uEye.Types;
+
+namespace uEye
+{
+    public class Camera
+    {
+        internal static readonly CameraInformation SimulatedCamera = new CameraInformation
+        {
+            CameraID = 1,
+            DeviceID = 1,
+            SerialNumber = "4102857301",
+            Model = "UI-SIM-M (stand-in)",
+            InUse = false
+        };
+
+        internal readonly object sync = new object();
+        internal int width = 640;
+        internal int height = 480;
+        internal ColorMode colorMode = ColorMode.Mono8;
+        internal RopEffectMode ropEffect = RopEffectMode.None;
+
+        public event EventHandler EventFrame;
+
+        public bool IsOpened { get; private set; }
+
+        public CameraPixelFormat PixelFormat { get; }
+        public CameraRopEffect RopEffect { get; }
+        public CameraSize Size { get; }
+        public CameraParameter Parameter { get; }
+        public CameraMemory Memory { get; }
+        public CameraAcquisition Acquisition { get; }
+        public CameraIO IO { get; }
+
+        public Camera()
+        {
+            PixelFormat = new CameraPixelFormat(this);
+            RopEffect = new CameraRopEffect(this);
+            Size = new CameraSize(this);
+            Parameter = new CameraParameter(this);
+            Memory = new CameraMemory(this);
+            Acquisition = new CameraAcquisition(this);
+            IO = new CameraIO(this);
+        }
+
+        /// <summary>
+        /// Opens the camera: 0 takes the first free camera, another number is a camera ID, or a
+        /// device ID when OR-ed with DeviceEnumeration.UseDeviceID.
+        /// </summary>
+        public Status Init(int id)
+        {
+            int flag = (int)DeviceEnumeration.UseDeviceID;
+            if ((id & flag) == flag)
+            {
+                if ((id & ~flag) != SimulatedCamera.DeviceID)
+                {
+                    return Status.CameraNotFound;
+                }
+            }
+            else if (id != 0 && id != SimulatedCamera.CameraID)
+            {
+                return Status.CameraNotFound;
+            }
+
+            IsOpened = true;
+            return Status.Success;
+        }
+
+        public Status Exit()
+        {
+            Acquisition.Stop();
+            Memory.FreeAll();
+            IsOpened = false;
+            return Status.Success;
+        }
+
+        internal void RaiseFrame()
+        {
+            EventFrame?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Bits one pixel takes in image memory.
+        /// </summary>
+        internal static int BitsPerPixel(ColorMode mode)
+        {
+            switch (mode)
+            {
+                case ColorMode.Mono8:
+                case ColorMode.SensorRaw8:
+                    return 8;
+                case ColorMode.Mono10:
+                case ColorMode.Mono12:
+                case ColorMode.Mono16:
+                case ColorMode.SensorRaw10:
+                case ColorMode.SensorRaw12:
+                case ColorMode.SensorRaw16:
+                case ColorMode.BGR5Packed:
+                case ColorMode.BGR565Packed:
+                    return 16;
+                case ColorMode.BGR8Packed:
+                case ColorMode.RGB8Packed:
+                    return 24;
+                case ColorMode.BGRA8Packed:
+                case ColorMode.RGBA8Packed:
+                case ColorMode.BGR10Packed:
+                case ColorMode.RGB10Packed:
+                    return 32;
+                case ColorMode.BGR10Unpacked:
+                case ColorMode.RGB10Unpacked:
+                case ColorMode.BGR12Unpacked:
+                case ColorMode.RGB12Unpacked:
+                    return 48;
+                default:
+                    return 64;
+            }
+        }
+    }
+
+    public class CameraPixelFormat
+    {
+        private readonly Camera camera;
+
+        internal CameraPixelFormat(Camera camera)
+        {
+            this.camera = camera;
+        }
+
+        public Status Get(out ColorMode mode)
+        {
+            mode = camera.colorMode;
+            return camera.IsOpened ? Status.Success : Status.InvalidCameraHandle;
+        }
+
+        public Status GetBitsPerPixel(out int bits)
+        {
+            bits = Camera.BitsPerPixel(camera.colorMode);
+            return camera.IsOpened ? Status.Success : Status.InvalidCameraHandle;
+        }
+    }
+
+    public class CameraRopEffect
+    {
+        private readonly Camera camera;
+
+        internal CameraRopEffect(Camera camera)
+        {
+            this.camera = camera;
+        }
+
+        public Status Get(out RopEffectMode mode)
+        {
+            mode = camera.ropEffect;
+            return Status.Success;
+        }
+
+        /// <summary>
+        /// Switches the given mirror axis on or off, leaving the other as it is.
+        /// </summary>
+        public Status Set(RopEffectMode mode, bool enable)
+        {
+            camera.ropEffect = enable ? (camera.ropEffect | mode) : (camera.ropEffect & ~mode);
+            return Status.Success;
+        }
+    }
+
+    public class CameraSize
+    {
+        public CameraAOI AOI { get; }
+
+        internal CameraSize(Camera camera)
+        {
+            AOI = new CameraAOI(camera);
+        }
+    }
+
+    public class CameraAOI
+    {
+        private readonly Camera camera;
+
+        internal CameraAOI(Camera camera)
+        {
+            this.camera = camera;
+        }
+
+        public Status Get(out Rectangle rect)
+        {
+            rect = new Rectangle(0, 0, camera.width, camera.height);
+            return camera.IsOpened ? Status.Success : Status.InvalidCameraHandle;
+        }
+    }
+
+    public class CameraParameter
+    {
+        private readonly Camera camera;
+
+        internal CameraParameter(Camera camera)
+        {
+            this.camera = camera;
+        }
+
+        /// <summary>
+        /// Loads the camera's stored settings: the stand-in keeps them in init.ini in the working
+        /// directory; without that file the defaults (640×480, Mono8) stay.
+        /// </summary>
+        public Status Load()
+        {
+            if (!camera.IsOpened)
+            {
+                return Status.InvalidCameraHandle;
+            }
+
+            try
+            {
+                if (!File.Exists("init.ini"))
+                {
+                    return Status.Success;
+                }
+
+                foreach (var line in File.ReadAllLines("init.ini"))
+                {
+                    var parts = line.Split('=');
+                    if (parts.Length != 2)
+                    {
+                        continue;
+                    }
+                    var key = parts[0].Trim();
+                    var value = parts[1].Trim();
+                    if (key == "Width" && int.TryParse(value, out int w) && w > 0)
+                    {
+                        camera.width = w;
+                    }
+                    else if (key == "Height" && int.TryParse(value, out int h) && h > 0)
+                    {
+                        camera.height = h;
+                    }
+                    else if (key == "ColorMode" && Enum.TryParse(value, out ColorMode mode))
+                    {
+                        camera.colorMode = mode;
+                    }
+                }
+                return Status.Success;
+            }
+            catch (Exception)
+            {
+                return Status.NoSuccess;
+            }
+        }
+
+        public Status Save(string filePath)
+        {
+            try
+            {
+                File.WriteAllLines(filePath, new[]
+                {
+                    "[Sensor]",
+                    "Sensor=" + Camera.SimulatedCamera.Model,
+                    "[Image size]",
+                    "Width=" + camera.width,
+                    "Height=" + camera.height,
+                    "[Parameters]",
+                    "ColorMode=" + camera.colorMode
+                });
+                return Status.Success;
+            }
+            catch (Exception)
+            {
+                return Status.NoSuccess;
+            }
+        }
+    }
+
+    public class CameraIO
+    {
+        public CameraLed Led { get; }
+
+        internal CameraIO(Camera camera)
+        {
+            Led = new CameraLed(camera);
+        }
+    }
+
+    public class CameraLed
+    {
+        private readonly Camera camera;
+
+        internal CameraLed(Camera camera)
+        {
+            this.camera = camera;
+        }
+
+        public Defines.IO.LedState State { get; private set; } = Defines.IO.LedState.Off;
+
+        public Status Set(Defines.IO.LedState state)
+        {
+            State = state;
+            return Status.Success;
+        }
+    }
+
+    public class CameraAcquisition
+    {
+        private readonly Camera camera;
+        private Timer timer;
+        private int frameNumber = 0;
+
+        internal CameraAcquisition(Camera camera)
+        {
+            this.camera = camera;
+        }
+
+        /// <summary>
+        /// Starts live capture: a frame every 100 ms into the image memory sequence.
+        /// </summary>
+        public Status Capture()
+        {
+            if (!camera.IsOpened)
+            {
+                return Status.InvalidCameraHandle;
+            }
+            if (!camera.Memory.HasSequence)
+            {
+                return Status.NoSuccess;
+            }
+
+            Stop();
+            timer = new Timer(_ => OnFrame(), null, 0, 100);
+            return Status.Success;
+        }
+
+        internal void Stop()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+
+        private void OnFrame()
+        {
+            if (camera.Memory.WriteFrame(frameNumber))
+            {
+                frameNumber++;
+                camera.RaiseFrame();
+            }
+        }
+    }
+
+    public class CameraMemory
+    {
+        private class Buffer
+        {
+            public IntPtr Pointer;
+            public int Width;
+            public int Height;
+            public int Bits;
+            public int Pitch;
+            public bool Locked;
+        }
+
+        private readonly Camera camera;
+        private readonly Dictionary<int, Buffer> buffers = new Dictionary<int, Buffer>();
+        private int nextId = 1;
+        private int lastId = 0;
+        private int sequenceIndex = 0;
+
+        public CameraSequence Sequence { get; }
+
+        internal CameraMemory(Camera camera)
+        {
+            this.camera = camera;
+            Sequence = new CameraSequence();
+        }
+
+        internal bool HasSequence => Sequence.Ids.Count > 0;
+
+        /// <summary>
+        /// Allocates image memory of the current size and pixel format; lines are padded to a
+        /// multiple of 4 bytes.
+        /// </summary>
+        public Status Allocate(out int memId, bool setAsActive)
+        {
+            lock (camera.sync)
+            {
+                int bits = Camera.BitsPerPixel(camera.colorMode);
+                int pitch = ((camera.width * bits / 8) + 3) / 4 * 4;
+                var buffer = new Buffer
+                {
+                    Width = camera.width,
+                    Height = camera.height,
+                    Bits = bits,
+                    Pitch = pitch,
+                    Pointer = Marshal.AllocHGlobal(pitch * camera.height)
+                };
+                memId = nextId++;
+                buffers.Add(memId, buffer);
+                return Status.Success;
+            }
+        }
+
+        public Status GetLast(out int memId)
+        {
+            memId = lastId;
+            return lastId > 0 ? Status.Success : Status.NoSuccess;
+        }
+
+        public Status Lock(int memId)
+        {
+            lock (camera.sync)
+            {
+                if (!buffers.TryGetValue(memId, out Buffer buffer))
+                {
+                    return Status.InvalidParameter;
+                }
+                buffer.Locked = true;
+                return Status.Success;
+            }
+        }
+
+        public Status Unlock(int memId)
+        {
+            lock (camera.sync)
+            {
+                if (!buffers.TryGetValue(memId, out Buffer buffer))
+                {
+                    return Status.InvalidParameter;
+                }
+                buffer.Locked = false;
+                return Status.Success;
+            }
+        }
+
+        public Status ToIntPtr(int memId, out IntPtr pointer)
+        {
+            lock (camera.sync)
+            {
+                pointer = buffers.TryGetValue(memId, out Buffer buffer) ? buffer.Pointer : IntPtr.Zero;
+                return pointer != IntPtr.Zero ? Status.Success : Status.InvalidParameter;
+            }
+        }
+
+        public Status Inquire(int memId, out int width, out int height, out int bits, out int pitch)
+        {
+            lock (camera.sync)
+            {
+                width = height = bits = pitch = 0;
+                if (!buffers.TryGetValue(memId, out Buffer buffer))
+                {
+                    return Status.InvalidParameter;
+                }
+                width = buffer.Width;
+                height = buffer.Height;
+                bits = buffer.Bits;
+                pitch = buffer.Pitch;
+                return Status.Success;
+            }
+        }
+
+        internal void FreeAll()
+        {
+            lock (camera.sync)
+            {
+                foreach (var buffer in buffers.Values)
+                {
+                    Marshal.FreeHGlobal(buffer.Pointer);
+                }
+                buffers.Clear();
+                Sequence.Ids.Clear();
+                lastId = 0;
+            }
+        }
+
+        /// <summary>
+        /// Writes the next frame into the next unlocked buffer of the sequence; false when every
+        /// buffer is locked.
+        /// </summary>
+        internal bool WriteFrame(int frameNumber)
+        {
+            lock (camera.sync)
+            {
+                var ids = Sequence.Ids.Where(buffers.ContainsKey).ToList();
+                for (int i = 0; i < ids.Count; i++)
+                {
+                    int id = ids[(sequenceIndex + i) % ids.Count];
+                    var buffer = buffers[id];
+                    if (buffer.Locked)
+                    {
+                        continue;
+                    }
+                    TestPattern.Write(buffer.Pointer, buffer.Width, buffer.Height, buffer.Pitch, camera.colorMode, camera.ropEffect, frameNumber);
+                    sequenceIndex = (sequenceIndex + i + 1) % ids.Count;
+                    lastId = id;
+                    return true;
+                }
+                return false;
+            }
+        }
+    }
+
+    public class CameraSequence
+    {
+        internal List<int> Ids { get; } = new List<int>();
+
+        public Status Add(int memId)
+        {
+            Ids.Add(memId);
+            return Status.Success;
+        }
+    }
+}
