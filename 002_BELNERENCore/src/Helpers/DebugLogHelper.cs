@@ -155,7 +155,7 @@ namespace BELNEREN.Core.Helpers
             Log(line, LogType.Info);
         }
 
-        public static void LogException(Exception exc)
+        public static void LogException(this Exception exc)
         {
             // Message and stack trace become two lines of one error entry.
             LogError(exc.Message, exc.StackTrace);

@@ -235,6 +235,24 @@ namespace BELNEREN.Core.Helpers
             return filePath;
         }
 
+        /// <summary>
+        /// A byte count as text in the largest unit that keeps the number at 1 or more, with one
+        /// decimal: 512 gives "512 B", 1536 gives "1.5 KB", 13207024435 gives "12.3 GB".
+        /// </summary>
+        public static string BytesToString(long byteCount)
+        {
+            string[] units = { "B", "KB", "MB", "GB", "TB", "PB", "EB" };
+            if (byteCount == 0)
+            {
+                return "0 " + units[0];
+            }
+
+            long bytes = Math.Abs(byteCount);
+            int place = Math.Min(units.Length - 1, (int)Math.Floor(Math.Log(bytes, 1024)));
+            double number = Math.Round(bytes / Math.Pow(1024, place), 1);
+            return (Math.Sign(byteCount) * number).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + units[place];
+        }
+
         #endregion File Functions
     }
 }

@@ -80,6 +80,16 @@ namespace BELNEREN.Core.Helpers
 
         public static int MaxScenesInCameraCount { get => 8; }
 
+        /// <summary>
+        /// Free disk space, in bytes, at or below which saving images is reported as an error (1 GB).
+        /// </summary>
+        public static long ErrorDiskFreeSpace { get => 1L * 1024 * 1024 * 1024; }
+
+        /// <summary>
+        /// Free disk space, in bytes, at or below which a warning is shown (5 GB); above ErrorDiskFreeSpace.
+        /// </summary>
+        public static long WarningDiskFreeSpace { get => 5L * 1024 * 1024 * 1024; }
+
         public static bool ProductionModeEnabled { get => GeneralSettings.ProductionModeEnabled; }
 
         public static string ProductionModePassword { get => GeneralSettings.ProductionModePassword; }

@@ -1,5 +1,6 @@
 using BELNEREN.Core.Windows.Enums;
 using BELNEREN.Core.Windows.Interfaces;
+using BELNEREN.Core.Models.Comparison;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

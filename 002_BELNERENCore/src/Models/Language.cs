@@ -1,10 +1,6 @@
-using BELNEREN.Core.Windows.Enums;
-using System.Drawing;
-using System.Windows;
-using System.Windows.Forms;
-using BELNEREN.Core.Windows.Extensions;
+using BELNEREN.Core.Enums;
 
-namespace BELNEREN.Core.Windows.Models
+namespace BELNEREN.Core.Models
 {
     /// <summary>
     /// One selectable interface language. FontFactor starts at 1.0, which leaves font sizes

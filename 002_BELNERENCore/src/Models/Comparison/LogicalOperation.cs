@@ -1,12 +1,10 @@
-using BELNEREN.Core.Windows.Enums;
-using BELNEREN.Core.Windows.Extensions;
-using BELNEREN.Core.Windows.Interfaces;
-using BELNEREN.Core.Windows.Models;
-using BELNEREN.Core.Models.Comparison;
+using BELNEREN.Core.Enums;
+using BELNEREN.Core.Extensions;
+using BELNEREN.Core.Interfaces;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 
-namespace BELNEREN.Core.Windows.Models
+namespace BELNEREN.Core.Models.Comparison
 {
     /// <summary>
     /// A node in a tree of operations. Child nodes are read back through OperationConverter, which
