@@ -234,6 +234,31 @@ namespace Emgu.CV
             return new Image<TOtherColor, TOtherDepth>(ColorConversion.Convert(CvMat, kind, ColorConversion.KindOf(typeof(TOtherColor)), CvArrays.Depth(typeof(TOtherDepth))));
         }
 
+        /// <summary>The image header: the address of the first pixel (rows are not padded), size and row length.</summary>
+        public MIplImage MIplImage
+        {
+            get
+            {
+                return new MIplImage { ImageData = CvMat.Data, Width = Width, Height = Height, NChannels = NumberOfChannels, WidthStep = (int)CvMat.Step() };
+            }
+        }
+
+        /// <summary>A copy with each value v turned into v * scale + shift, rounded and saturated to TOtherDepth.</summary>
+        public Image<TColor, TOtherDepth> ConvertScale<TOtherDepth>(double scale, double shift) where TOtherDepth : new()
+        {
+            var dst = new OpenCvSharp.Mat();
+            CvMat.ConvertTo(dst, OpenCvSharp.MatType.MakeType(CvArrays.Depth(typeof(TOtherDepth)).Depth, NumberOfChannels), scale, shift);
+            return new Image<TColor, TOtherDepth>(dst);
+        }
+
+        /// <summary>Canny edges of an 8-bit image: edge pixels 255, the rest 0.</summary>
+        public Image<Gray, TDepth> Canny(double thresh, double threshLinking)
+        {
+            var dst = new OpenCvSharp.Mat();
+            OpenCvSharp.Cv2.Canny(CvMat, dst, thresh, threshLinking);
+            return new Image<Gray, TDepth>(dst);
+        }
+
         /// <summary>A copy of this image.</summary>
         public Image<TColor, TDepth> Clone()
         {

@@ -1,5 +1,6 @@
 // Stands in for Emgu.CV's structures (Emgu.CV.Structure): colours, ranges, term criteria, matches and ellipses,
 // only those BELNEREN uses. Colours carry their values as an MCvScalar, the way OpenCvSharp's Scalar does.
+using System;
 using System.Drawing;
 
 namespace Emgu.CV.Structure
@@ -202,6 +203,16 @@ namespace Emgu.CV.Structure
         public int TrainIdx;
         public int ImgIdx;
         public float Distance;
+    }
+
+    /// <summary>The header of an image: where its pixels are and how they are laid out.</summary>
+    public struct MIplImage
+    {
+        public IntPtr ImageData;
+        public int Width;
+        public int Height;
+        public int NChannels;
+        public int WidthStep;
     }
 
     /// <summary>One key point.</summary>

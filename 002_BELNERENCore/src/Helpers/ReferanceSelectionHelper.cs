@@ -8,6 +8,7 @@ using Emgu.CV.Util;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using IImage = BELNEREN.Core.Interfaces.IImage;
 
 namespace BELNEREN.Core.Helpers
 {

@@ -4,6 +4,7 @@ using Emgu.CV.CvEnum;
 using System;
 using System.Drawing;
 using System.Threading.Tasks;
+using IImage = BELNEREN.Core.Interfaces.IImage;
 
 namespace BELNEREN.Core.Helpers
 {

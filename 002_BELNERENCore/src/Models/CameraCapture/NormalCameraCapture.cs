@@ -5,6 +5,7 @@ using Emgu.CV.Structure;
 using BELNEREN.Core.Interfaces;
 using BELNEREN.Core.Extensions;
 using BELNEREN.Core.Helpers;
+using IImage = BELNEREN.Core.Interfaces.IImage;
 
 namespace BELNEREN.Core.Models.CameraCapture
 {
