@@ -6,7 +6,7 @@ namespace BELNEREN.Core.Helpers
 {
     public static class AutoContrastHelper
     {
-        public static void ApplyAutoContrast(IImage sourceShapeImage, IImage capturedShapeImage, ShapeAutoContrast shapeAutoContrast)
+        public static void ApplyAutoContrast(IImage sourceShapeImage, IImage capturedShapeImage, ShapeAutoContrast shapeAutoContrast = null)
         {
             // With no stored ratio, the captured image is matched directly against the source
             // image; otherwise the stored per-channel ratio is applied.

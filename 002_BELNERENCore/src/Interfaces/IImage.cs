@@ -81,6 +81,7 @@ namespace BELNEREN.Core.Interfaces
         void Draw(Size originImageSize, List<IShape> shapes, List<ShapeTransformation> transformations, List<ShapeBELNERENResult> results, bool livePreview, bool drawName, bool drawScore, string selectedShapeId, bool drawOnlyErrorShapes = false);
         void Draw(Size originImageSize, IShape shape, ShapeTransformation transformation, ShapeBELNERENResult result, bool livePreview, bool drawName, bool drawScore, bool isSelectedShape, bool drawOnlyErrorShapes = false);
         void Draw(Rectangle rec, Color color);
+        void Draw(string text, int x, int y, Color color);
         Task<List<CPoint>> ShowOnlyShapePoints(IShape shape, List<IShape> children);
         Task<List<CPoint>> ShowOnlyShapePoints(IImage capturedImage, IShape shape, List<IShape> children);
         void CalculateHistogram(int channelIndex, Emgu.CV.DenseHistogram denseHistogram);
@@ -101,6 +102,8 @@ namespace BELNEREN.Core.Interfaces
         Task<double> CompareDedectedFeatures(IImage img, float sensitivity);
         ImageKeyPointsDescriptions ComputeDescriptors();
         double ImageBrightness();
+        IImage ToANNEdge(double threshold);
+        float[] ToANNData(bool forSvm);
 
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using BELNEREN.Core.Models.PreviewService;
 using BELNEREN.Core.Interfaces;
 
 namespace BELNEREN.Core.Listener

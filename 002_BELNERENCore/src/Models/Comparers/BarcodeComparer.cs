@@ -2,7 +2,6 @@ using BELNEREN.Core.Enums;
 using BELNEREN.Core.Helpers;
 using BELNEREN.Core.Interfaces;
 using BELNEREN.Core.Models.Comparison;
-using BELNEREN.Core.Models.Shape;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,11 +15,11 @@ namespace BELNEREN.Core.Models.Comparers
     {
         public Action<IImage?, IImage?>? Preview { get; set; }
 
-        public async Task<BELNERENResult?> Compare(IImage? source, IImage? captured, IShape? shape, BELNERENResults results, Rectangle shapeBound, BELNERENSetting? belnerenSetting)
+        public async Task<BELNERENResult?> Compare(IImage? source, IImage? captured, IShape? shape, List<IShape> childrenShapes, BELNERENResults results, Rectangle shapeBound, BELNERENSetting? belnerenSetting)
         {
             // The shape's points are collected first so the result carries them even when no
             // barcode settings exist.
-            var result = new BELNERENResult(belnerenSetting.ID) { ComparisonPoints = await captured.ShowOnlyShapePoints(shape) };
+            var result = new BELNERENResult(belnerenSetting.ID) { ComparisonPoints = await captured.ShowOnlyShapePoints(shape, childrenShapes) };
             // The first comparer to run fixes the point total shared by all comparers of this
             // result set.
             if (results.TotalPointsInShape == 0)

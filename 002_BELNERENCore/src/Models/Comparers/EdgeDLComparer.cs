@@ -2,12 +2,12 @@ using BELNEREN.Core.Helpers;
 using BELNEREN.Core.Interfaces;
 using BELNEREN.Core.Models.Comparison;
 using BELNEREN.Core.Models.Filter;
-using BELNEREN.Core.Models.Shape;
 using BELNEREN.DeepLearning.Helpers;
 using BELNEREN.DeepLearning.Interfaces;
 using BELNEREN.DeepLearning.Models;
 using BELNEREN.Core.Enums;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Threading.Tasks;
@@ -24,7 +24,7 @@ namespace BELNEREN.Core.Models.Comparers
 
         public Action<IImage?, IImage?>? Preview { get; set; }
 
-        public async Task<BELNERENResult?> Compare(IImage? source, IImage? captured, IShape? shape, BELNERENResults results, Rectangle shapeBound, BELNERENSetting? belnerenSetting)
+        public async Task<BELNERENResult?> Compare(IImage? source, IImage? captured, IShape? shape, List<IShape> childrenShapes, BELNERENResults results, Rectangle shapeBound, BELNERENSetting? belnerenSetting)
         {
             var threshold = belnerenSetting.ComparisonSensitivity;
             // The capture is converted to edges with the configured method and sensitivity before
@@ -33,7 +33,7 @@ namespace BELNEREN.Core.Models.Comparers
             {
                 using (var edgeCaptured = filter.Applay(captured, threshold, 0))
                 {
-                    var result = new BELNERENResult(belnerenSetting.ID) { ComparisonPoints = await source.ShowOnlyShapePoints(edgeCaptured, shape) };
+                    var result = new BELNERENResult(belnerenSetting.ID) { ComparisonPoints = await source.ShowOnlyShapePoints(edgeCaptured, shape, childrenShapes) };
                     Preview?.Invoke(source.Clone(), edgeCaptured.Clone());
                     // The preview is sent before the model check, so it appears even when the
                     // method returns null for a missing model.

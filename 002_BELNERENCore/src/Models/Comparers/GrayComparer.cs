@@ -6,7 +6,6 @@ using BELNEREN.Core.Enums;
 using BELNEREN.Core.Extensions;
 using BELNEREN.Core.Interfaces;
 using BELNEREN.Core.Models.Comparison;
-using BELNEREN.Core.Models.Mark;
 
 namespace BELNEREN.Core.Models.Comparers
 {

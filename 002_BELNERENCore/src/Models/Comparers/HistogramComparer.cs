@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 using BELNEREN.Core.Enums;
 using BELNEREN.Core.Interfaces;
 using BELNEREN.Core.Models.Comparison;
-using BELNEREN.Core.Models.Mark;
 using Emgu.CV;
 using Emgu.CV.Structure;
+using IImage = BELNEREN.Core.Interfaces.IImage;
 
 namespace BELNEREN.Core.Models.Comparers
 {

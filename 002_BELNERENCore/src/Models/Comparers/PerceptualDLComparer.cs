@@ -1,12 +1,12 @@
 using BELNEREN.Core.Helpers;
 using BELNEREN.Core.Interfaces;
 using BELNEREN.Core.Models.Comparison;
-using BELNEREN.Core.Models.Shape;
 using BELNEREN.DeepLearning.Helpers;
 using BELNEREN.DeepLearning.Interfaces;
 using BELNEREN.DeepLearning.Models;
 using BELNEREN.Core.Enums;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Threading.Tasks;
@@ -23,11 +23,11 @@ namespace BELNEREN.Core.Models.Comparers
 
         public Action<IImage?, IImage?>? Preview { get; set; }
 
-        public async Task<BELNERENResult?> Compare(IImage? source, IImage? captured, IShape? shape, BELNERENResults results, Rectangle shapeBound, BELNERENSetting? belnerenSetting)
+        public async Task<BELNERENResult?> Compare(IImage? source, IImage? captured, IShape? shape, List<IShape> childrenShapes, BELNERENResults results, Rectangle shapeBound, BELNERENSetting? belnerenSetting)
         {
             // The preview is sent before the model check, so it appears even when the method
             // returns null for a missing model.
-            var result = new BELNERENResult(belnerenSetting.ID) { ComparisonPoints = await source.ShowOnlyShapePoints(captured, shape) };
+            var result = new BELNERENResult(belnerenSetting.ID) { ComparisonPoints = await source.ShowOnlyShapePoints(captured, shape, childrenShapes) };
             Preview?.Invoke(source.Clone(), captured.Clone());
             // A missing model file gives a null result, not a failed one.
             if (belnerenSetting.TrainingModel == null || !File.Exists(belnerenSetting.TrainingModel.FilePath)) return null;

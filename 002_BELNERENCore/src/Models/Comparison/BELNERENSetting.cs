@@ -1,4 +1,6 @@
 using BELNEREN.Core.Enums;
+using BELNEREN.Core.Models.Barcode;
+using BELNEREN.DeepLearning.Models;
 using System;
 
 namespace BELNEREN.Core.Models.Comparison
@@ -35,6 +37,8 @@ namespace BELNEREN.Core.Models.Comparison
         public ComparisonType ComparisonType { get; set; } = ComparisonType.CompareNotMatching;
         public ComparisonMethod ComparisonMethod { get; set; } = ComparisonMethod.GrayPoints;
         public bool ApplyComparisonToCells { get; set; } = false;
+        public ShapeBARSettings ShapeBarcodeSettings { get; set; }
+        public TrainingModel TrainingModel { get; set; }
 
         public BELNERENSetting Clone()
         {
@@ -49,6 +53,8 @@ namespace BELNEREN.Core.Models.Comparison
                 ComparisonThreshold = ComparisonThreshold,
                 ComparisonType = ComparisonType,
                 ApplyComparisonToCells = ApplyComparisonToCells,
+                ShapeBarcodeSettings = ShapeBarcodeSettings?.Clone(),
+                TrainingModel = TrainingModel?.Clone(),
             };
             return setting;
         }

@@ -12,7 +12,6 @@ using Emgu.CV.Flann;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
 using Emgu.CV.XFeatures2D;
-using Shipwreck.Phash;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

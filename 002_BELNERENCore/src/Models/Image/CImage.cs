@@ -17,6 +17,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using Rectangle = System.Drawing.Rectangle;
+using IImage = BELNEREN.Core.Interfaces.IImage;
 
 namespace BELNEREN.Core.Models.Image
 {
@@ -558,7 +559,7 @@ namespace BELNEREN.Core.Models.Image
                     // The 5 px bar sits just below the shape. Example: a width of 200 and
                     // ComparisonLowRatio 40 put the low marker 80 px from the bar's left end.
                     var green = new Rectangle(bound.X, bound.Y + bound.Height, bound.Width, 5);
-                    CImage.Draw(green, PixelMaxValue.ToColor(shape.ComparisonSettings.SelectedSetting().ComparisonType == ComparisonType.Pass ? shape.PassColor : shape.ErrorColor), -1, LineType.EightConnected);
+                    CImage.Draw(green, PixelMaxValue.ToColor(shape.ComparisonSettings.SelectedSetting().ComparisonType == ComparisonType.CompareNotMatching ? shape.PassColor : shape.ErrorColor), -1, LineType.EightConnected);
 
                     //show value
                     var key = new Point(green.X + green.Width / 2 - 15, green.Y + green.Height);
@@ -574,7 +575,7 @@ namespace BELNEREN.Core.Models.Image
                     // colour. Example: a rate of 75 on a 200 px bar fills 150 px.
                     green.Width = green.Width * (resultRate) / 100;
 
-                    CImage.Draw(green, PixelMaxValue.ToColor(shape.ComparisonSettings.SelectedSetting().ComparisonType == ComparisonType.Pass ? shape.ErrorColor : shape.PassColor), -1, LineType.EightConnected);
+                    CImage.Draw(green, PixelMaxValue.ToColor(shape.ComparisonSettings.SelectedSetting().ComparisonType == ComparisonType.CompareNotMatching ? shape.ErrorColor : shape.PassColor), -1, LineType.EightConnected);
                     // The score label is a 30x15 box centred under the bar, and the value is
                     // padded to three characters.
                     CImage.Draw(new Rectangle(key.X, key.Y, 30, 15), PixelMaxValue.ToColor(isError ? shape.ErrorColor : shape.PassColor), -1, LineType.EightConnected);
