@@ -25,8 +25,9 @@ namespace BELNEREN.Core.Helpers
                 IsRecord = true;
                 await Task.Run(() =>
                 {
-                    // Codec code -1, 10 frames per second, colour frames of the given size.
-                    writer = new VideoWriter(filePath, -1, 10, size, true);
+                    // Codec MJPG (code -1 asks for a codec in a Windows dialog and opens no writer
+                    // elsewhere), 10 frames per second, colour frames of the given size.
+                    writer = new VideoWriter(filePath, VideoWriter.Fourcc('M', 'J', 'P', 'G'), 10, size, true);
                 });
             }
             catch (Exception exc)
