@@ -31,7 +31,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 return;
             await Task.Run(() =>
             {
-                FrameIndexChanged(null, null);
+                FrameIndexChanged?.Invoke(null, null);
             });
         }
         private async void OnStateChanged()
@@ -40,7 +40,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 return;
             await Task.Run(() =>
             {
-                StateChanged(null, null);
+                StateChanged?.Invoke(null, null);
             });
         }
 
