@@ -2,6 +2,7 @@ using BELNEREN.Core.Enums;
 using BELNEREN.Core.Helpers;
 using BELNEREN.Core.Models;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace BELNEREN.Core.Factories
@@ -25,7 +26,7 @@ namespace BELNEREN.Core.Factories
                             Culture = "tr-TR",
                             Name = "Türkçe",
                             FullName="Türkçe(TR)",
-                            FilePath = VersionHelper.LanguageDirectory + "\\Turkish.lng",
+                            FilePath = Path.Combine(VersionHelper.LanguageDirectory, "Turkish.lng"),
                             Direction = LanguageDirection.LeftToRight,
                             DefaultFont = "Arial",
                             FontFactor = 1
@@ -35,7 +36,7 @@ namespace BELNEREN.Core.Factories
                             Culture = "en-US",
                             Name = "English",
                             FullName="English(EN)",
-                            FilePath = VersionHelper.LanguageDirectory + "\\English.lng",
+                            FilePath = Path.Combine(VersionHelper.LanguageDirectory, "English.lng"),
                             Direction = LanguageDirection.LeftToRight,
                             DefaultFont = "Arial",
                             FontFactor = 1
@@ -45,7 +46,7 @@ namespace BELNEREN.Core.Factories
                             Culture = "ar-SY",
                             Name = "العربية",
                             FullName="العربية(AR)",
-                            FilePath = VersionHelper.LanguageDirectory + "\\Arabic.lng",
+                            FilePath = Path.Combine(VersionHelper.LanguageDirectory, "Arabic.lng"),
                             Direction = LanguageDirection.RightToLeft,
                             DefaultFont = "Arial",
                             FontFactor = 1

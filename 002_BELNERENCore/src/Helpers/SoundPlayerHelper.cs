@@ -20,7 +20,10 @@ namespace BELNEREN.Core.Helpers
                 {
                     using (SoundPlayer simpleSound = new SoundPlayer(path))
                     {
-                        simpleSound.Play();
+                        // PlaySync keeps loading and playing on this worker thread, so a missing or
+                        // unreadable file ends in the catch below (Mono's Play loads on a pool
+                        // thread, where the error would end the process).
+                        simpleSound.PlaySync();
                     }
                 }
                 catch

@@ -166,7 +166,7 @@ namespace BELNEREN.Core.Helpers
         /// <summary>
         /// Relative path, resolved against the working directory.
         /// </summary>
-        public static string WorkingFilePath { get => "WorkingDirectory\\workingfile.db"; }
+        public static string WorkingFilePath { get => Path.Combine("WorkingDirectory", "workingfile.db"); }
 
         /// <summary>
         /// The constant differs per edition, so values built from it by one edition do not match

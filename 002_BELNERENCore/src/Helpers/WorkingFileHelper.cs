@@ -26,6 +26,8 @@ namespace BELNEREN.Core.Helpers
 
         private static bool InitFile()
         {
+            // The working folder may not exist yet (first open on a new machine).
+            FileHelper.CreateFile(VersionHelper.WorkingFilePath);
             return FileHelper.CopyFileContent(FilePath, VersionHelper.WorkingFilePath);
         }
 
