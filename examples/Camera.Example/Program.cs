@@ -57,18 +57,18 @@ namespace Camera.Example
                 using (camera.Image) { }
                 Console.WriteLine($"  after seek to 20: at {controller.CurrenFrameIndex}");
 
-                // Record ten frames to a new video.
+                // Record ten frames to a new video (the writer is made in the background, and a frame that comes while
+                // the previous one is still being written is dropped, so the frames are spaced out).
                 string recorded = Path.Combine(output, "recorded.avi");
                 VideoRecordHelper.Start(recorded, new System.Drawing.Size(camera.Width, camera.Height));
-                int added = 0;
-                for (int i = 0; i < 50 && added < 10; i++)
+                Thread.Sleep(500);
+                for (int i = 0; i < 10; i++)
                 {
-                    Thread.Sleep(50);
-                    if (!VideoRecordHelper.IsRecord) continue;
                     using (var frame = camera.Image)
                     {
+                        // TryAddFrame writes in the background: the frame must live until it is written.
                         VideoRecordHelper.TryAddFrame(frame);
-                        added++;
+                        Thread.Sleep(150);
                     }
                 }
                 Thread.Sleep(300);
