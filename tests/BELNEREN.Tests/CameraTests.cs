@@ -70,11 +70,14 @@ namespace BELNEREN.Tests
             using (var controller = new VirtualCameraCaptureController(camera))
             {
                 Assert.Equal(10, controller.TotalFrames);
+                var frameRead = new ManualResetEventSlim();
+                controller.FrameIndexChanged += (s, index) => { if (index > 0) frameRead.Set(); };
                 using (var first = camera.Image)
                 {
                     Assert.Equal(new Size(80, 60), first.Size);
                     Assert.InRange(Left(first), 30, 50);
                 }
+                Assert.True(frameRead.Wait(2000));
 
                 controller.CurrenFrameIndex = 5;
                 using (var fifth = camera.Image)
