@@ -80,12 +80,20 @@ namespace BELNEREN.Core.Helpers
         {
             try
             {
-                return IntersectPoint(first1, secound1, first2, secound2) != null;
+                // The crossing of the two lines counts only where it lies on both segments.
+                var p = IntersectPoint(first1, secound1, first2, secound2);
+                return p != null && IsOnSegment(p.Value, first1, secound1) && IsOnSegment(p.Value, first2, secound2);
             }
             catch
             {
             }
             return false;
+        }
+
+        static bool IsOnSegment(PointF p, CPoint first, CPoint secound)
+        {
+            return p.X >= Math.Min(first.X, secound.X) - 0.5 && p.X <= Math.Max(first.X, secound.X) + 0.5
+                && p.Y >= Math.Min(first.Y, secound.Y) - 0.5 && p.Y <= Math.Max(first.Y, secound.Y) + 0.5;
         }
 
         /// <summary>
@@ -117,7 +125,9 @@ namespace BELNEREN.Core.Helpers
                 var a1 = Math.Atan2(l1, l2);
                 var a2 = Math.Atan2(l3, l4);
 
-                return (a2 - a1).ConvertToDegree();
+                // Wrapped into (-180, 180], so a turn either way across the +-180 line stays small.
+                var a = (a2 - a1).ConvertToDegree();
+                return a > 180 ? a - 360 : a <= -180 ? a + 360 : a;
             }
             catch
             {

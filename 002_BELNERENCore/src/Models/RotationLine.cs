@@ -66,17 +66,17 @@ namespace BELNEREN.Core.Models
                         // calculate the angle between the two lines. Only if the angle is smaller than
                         // MIN_ANGLE we wont calculate a transfomation.                           
                         double a = MathHelper.CalculateAngle(p1, p2, np1, np2);
-                        // Angles of MIN_ANGLE or less are treated as noise and leave the result at
-                        // zero.
-                        if (a > MIN_ANGLE)
+                        // Angles of MIN_ANGLE or less either way are treated as noise and leave the
+                        // result at zero.
+                        if (Math.Abs(a) > MIN_ANGLE)
                         {
                             // Truncates to two decimals rather than rounding, e.g. 1.239 becomes
                             // 1.23.
                             result.Angle = (int)(a * 100) / 100.0d;
 
                             // Truncation can only push a value toward zero, so this check only
-                            // matters for angles that end up at or below zero.
-                            if (result.Angle > 0)
+                            // matters for angles that end up at zero.
+                            if (result.Angle != 0)
                             {
                                 // When one end did not move, that fixed end is the pivot, so the
                                 // general centre calculation is not needed.

@@ -26,19 +26,19 @@ namespace BELNEREN.Core.Models.Comparers
             result.ComparisonPoints = await source.ShowOnlyShapePoints(captured, shape, childrenShapes);
             if (results.TotalPointsInShape == 0)
                 results.TotalPointsInShape = result.ComparisonPoints.Count;
-            // Range covers the full 16-bit value span for every channel.
-            using (DenseHistogram hBlue = new DenseHistogram(sensitivity, new RangeF(0, ushort.MaxValue)))
-            using (DenseHistogram hGreen = new DenseHistogram(sensitivity, new RangeF(0, ushort.MaxValue)))
-            using (DenseHistogram hRed = new DenseHistogram(sensitivity, new RangeF(0, ushort.MaxValue)))
+            // Range covers the image's own value span (0..PixelMaxValue) for every channel.
+            using (DenseHistogram hBlue = new DenseHistogram(sensitivity, new RangeF(0, (float)source.PixelMaxValue + 1)))
+            using (DenseHistogram hGreen = new DenseHistogram(sensitivity, new RangeF(0, (float)source.PixelMaxValue + 1)))
+            using (DenseHistogram hRed = new DenseHistogram(sensitivity, new RangeF(0, (float)source.PixelMaxValue + 1)))
             {
                 // Channel indices 0, 1, 2 are named blue, green, red, so three channels are
                 // expected.
                 source.CalculateHistogram(0, hBlue);
                 source.CalculateHistogram(1, hGreen);
                 source.CalculateHistogram(2, hRed);
-                using (DenseHistogram hcBlue = new DenseHistogram(sensitivity, new RangeF(0, ushort.MaxValue)))
-                using (DenseHistogram hcGreen = new DenseHistogram(sensitivity, new RangeF(0, ushort.MaxValue)))
-                using (DenseHistogram hcRed = new DenseHistogram(sensitivity, new RangeF(0, ushort.MaxValue)))
+                using (DenseHistogram hcBlue = new DenseHistogram(sensitivity, new RangeF(0, (float)source.PixelMaxValue + 1)))
+                using (DenseHistogram hcGreen = new DenseHistogram(sensitivity, new RangeF(0, (float)source.PixelMaxValue + 1)))
+                using (DenseHistogram hcRed = new DenseHistogram(sensitivity, new RangeF(0, (float)source.PixelMaxValue + 1)))
                 {
                     captured.CalculateHistogram(0, hcBlue);
                     captured.CalculateHistogram(1, hcGreen);

@@ -62,8 +62,9 @@ namespace BELNEREN.Core.Models.Image
         }
 
         /// <summary>
-        /// The image as model input: 32x32 gray values scaled to 0..1 (1024 values, row after row).
-        /// For an SVM (forSvm) each value is made binary: 1 above half of the range, else 0.
+        /// The image as model input: 32x32 gray values, row after row (1024 values), scaled to 0..1
+        /// for an SVM (forSvm) and to -1..1 for the neural network, whose symmetric sigmoid works on
+        /// that range.
         /// </summary>
         public float[] ToANNData(bool forSvm)
         {
@@ -82,7 +83,7 @@ namespace BELNEREN.Core.Models.Image
                     for (int i = 0; i < data.Length; i++)
                     {
                         float v = (float)(p[i] / small.PixelMaxValue);
-                        data[i] = forSvm ? (v > 0.5f ? 1f : 0f) : v;
+                        data[i] = forSvm ? v : v * 2 - 1;
                     }
                 }
 
