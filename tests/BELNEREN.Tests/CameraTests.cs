@@ -23,6 +23,13 @@ namespace BELNEREN.Tests
     {
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "belneren-camera-tests");
 
+        static CameraTests()
+        {
+            // VideoRecordHelper makes its writer and writes each frame on pool threads; with the other test classes
+            // blocking pool threads at the same time those would start late and frames would be dropped.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         /// <summary>A 10-frame MJPG video, 80x60: frame i has its left half at 40 + 20 i, its right half black.</summary>
         static string MakeVideo()
         {
@@ -210,17 +217,21 @@ namespace BELNEREN.Tests
             using (var camera = new CameraCapture(CameraType.Virtual, 0, null, null, MakeVideo()))
             {
                 VideoRecordHelper.Start(recorded, new Size(80, 60));
-                Thread.Sleep(500);
+                for (int i = 0; i < 50 && !File.Exists(recorded); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Thread.Sleep(100);
                 for (int i = 0; i < 6; i++)
                 {
                     using (var frame = camera.Image)
                     {
                         VideoRecordHelper.TryAddFrame(frame);
-                        Thread.Sleep(200);
+                        Thread.Sleep(300);
                     }
                 }
                 VideoRecordHelper.Stop();
-                Thread.Sleep(500);
+                Thread.Sleep(1000);
             }
 
             Assert.False(VideoRecordHelper.IsRecord);
