@@ -1,3 +1,4 @@
+using BELNEREN.Communication.Enums;
 using BELNEREN.Communication.Events;
 using BELNEREN.Communication.Helpers;
 using BELNEREN.Communication.Interfaces;
@@ -28,7 +29,7 @@ namespace BELNEREN.Communication
 				// Settings are re-read and deserialized on every access, so a change in the stored
 				// settings takes effect on the next read; a null deserialization falls back to
 				// defaults.
-				return AppSettingsHelper.Get<string>(SettingOption.Comparison, new BELNERENCommunicationMethodsSettings().ToJson()).FromJson<BELNERENCommunicationMethodsSettings>() ?? new BELNERENCommunicationMethodsSettings();
+				return AppSettingsHelper.Get<string>(SettingOption.BELNERENCommunicationMethods, new BELNERENCommunicationMethodsSettings().ToJson()).FromJson<BELNERENCommunicationMethodsSettings>() ?? new BELNERENCommunicationMethodsSettings();
 			}
 		}
 		/// <summary>
@@ -57,7 +58,7 @@ namespace BELNEREN.Communication
 				bsy = value;
 				// The BELNEREN and Capture versions each drive their own link, and only the one
 				// selected by the settings.
-				if(VersionHelper.Version == VersionType.BELNEREN)
+				if(VersionHelper.Version == VersionType.ComparisonProgram)
 				{
 					if (Settings.CommunicationMethod == Enums.BELNERENCommunicationMethod.SerialPort)
 					{
@@ -76,7 +77,7 @@ namespace BELNEREN.Communication
 						if (bsy) { CompareOverGPIOHelper.SetBusy(true); } else { CompareOverGPIOHelper.SetReady(true); }
 					}
 				}
-				if (VersionHelper.Version == VersionType.Capture)
+				if (VersionHelper.Version == VersionType.CapturingProgram)
 				{
 					if (bsy) { CaptureHelper.SetBusy(); } else { CaptureHelper.SetReady(); }
 				}
@@ -91,7 +92,7 @@ namespace BELNEREN.Communication
 			try
 			{
 				var result = true;
-				if (VersionHelper.Version == VersionType.BELNEREN)
+				if (VersionHelper.Version == VersionType.ComparisonProgram)
 				{
 					if (Settings.CommunicationMethod == Enums.BELNERENCommunicationMethod.SerialPort)
 					{
@@ -118,7 +119,7 @@ namespace BELNEREN.Communication
 						result = CompareOverGPIOHelper.Start();
 					}
 				}
-				if (VersionHelper.Version == VersionType.Capture)
+				if (VersionHelper.Version == VersionType.CapturingProgram)
 				{
 					CaptureHelper.CaptureEvent -= CaptureHelper_CaptureEvent;
 					CaptureHelper.CaptureEvent += CaptureHelper_CaptureEvent;
@@ -228,7 +229,7 @@ namespace BELNEREN.Communication
 				// The lookup is reversed here: the control value is matched against the entry
 				// value and the key is the role number. No match gives error 15.
 				var lookUpRoleNumber = Settings.ProfinetOverSerialPortSettings.RolesNumbersLookUp?.FirstOrDefault(x => x.Value == roleTrigger)?.Key;
-				var lookUp = Session.Content.ComparisonRoles.FirstOrDefault(x => x.Number == lookUpRoleNumber.GetInteger());
+				var lookUp = Session.Content.ComparisonRoles.FirstOrDefault(x => x.Number == lookUpRoleNumber.GetValueOrDefault());
 				if (lookUp == null)
 				{
 					ProfinetOverSerialPortHelper.SetError(15, true);

@@ -127,7 +127,7 @@ namespace BELNEREN.Communication.Helpers
 
 			// Standby is the only state restored from settings. Maintenance mode always starts
 			// off.
-			IsStandby = AppSettingsHelper.Get<int>(SettingOption.IsStandby, 0) > 0;
+			IsStandby = AppSettingsHelper.Get<int>(SettingOption.Standby, 0) > 0;
 			IsMaintenanceMode = false;
             GPIO = new GPIO();
 
@@ -819,7 +819,7 @@ namespace BELNEREN.Communication.Helpers
         internal static void SendStandbyModeData(bool standbyMode)
         {
             IsStandby = standbyMode;
-            AppSettingsHelper.Set(SettingOption.IsStandby, IsStandby ? 1 : 0);
+            AppSettingsHelper.Set(SettingOption.Standby, IsStandby ? 1 : 0);
             InitState();
             CheckMoldState();
         }
