@@ -6,7 +6,7 @@ using BELNEREN.Core.Models.Comparison;
 using BELNEREN.Core.Models.Transform;
 using BELNEREN.Core.Windows.Extensions;
 using BELNEREN.Core.Windows.Helpers;
-using BELNEREN.Core.Windows.Session;
+using BELNEREN.Core.Session;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -132,7 +132,7 @@ namespace BELNEREN.Core.Windows.Controls
                         if (scene != null )
                         {
                             if (!scene.IsTaskRuning)
-                                scene.ScanBarcodes(image.Clone(), null, GeneralSettingsHelper.DoubleCheckLink);
+                                scene.ScanBarcodes(image.Clone(), null);
                             var shps = scene.Shapes;
                             var trans = scene.LastShapesTransformations();
                             image.Draw(image.Size, shps, trans, null, true, false, false, null, false);

@@ -1,3 +1,4 @@
+using BELNEREN.Core.Extensions;
 using System;
 using System.Windows.Forms;
 

@@ -1,3 +1,5 @@
+using BELNEREN.Core.Enums;
+using BELNEREN.Core.Helpers;
 using System.Windows.Forms;
 
 namespace BELNEREN.Core.Windows.Extensions
@@ -21,6 +23,19 @@ namespace BELNEREN.Core.Windows.Extensions
             {
                 frm.Close();
             }
+        }
+
+        /// <summary>
+        /// Lays the form out in the current language's direction and translates the texts of the
+        /// form and all its controls.
+        /// </summary>
+        public static void TranslateForm(this Form frm)
+        {
+            if (frm == null) return;
+            bool rightToLeft = LocalizerHelper.CurrentLanguage.Direction == LanguageDirection.RightToLeft;
+            frm.RightToLeft = rightToLeft ? RightToLeft.Yes : RightToLeft.No;
+            frm.RightToLeftLayout = rightToLeft;
+            frm.T();
         }
     }
 }

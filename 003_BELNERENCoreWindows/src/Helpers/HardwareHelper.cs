@@ -1,3 +1,4 @@
+using BELNEREN.Core.Enums;
 using BELNEREN.Core.Helpers;
 using BELNEREN.Core.Models;
 using BELNEREN.Core.Windows.Enums;
