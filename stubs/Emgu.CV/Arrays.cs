@@ -164,12 +164,6 @@ namespace Emgu.CV
         /// <summary>The address of the first element.</summary>
         public IntPtr DataPointer { get { return IsEmpty ? IntPtr.Zero : CvMat.Data; } }
 
-        /// <summary>The elements as bytes, without row padding.</summary>
-        public byte[] GetRawData()
-        {
-            return CvArrays.GetBytes(CvMat);
-        }
-
         /// <summary>Copies the elements into data (its type must match the depth).</summary>
         public void CopyTo<T>(T[] data) where T : struct
         {
@@ -208,12 +202,6 @@ namespace Emgu.CV
             {
                 handle.Free();
             }
-        }
-
-        /// <summary>A deep copy.</summary>
-        public Mat Clone()
-        {
-            return new Mat(CvMat.Clone(), true);
         }
 
         /// <summary>

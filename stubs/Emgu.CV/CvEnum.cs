@@ -92,16 +92,6 @@ namespace Emgu.CV.CvEnum
         ChisqrAlt = 4,
         KldDiv = 5
     }
-
-    public enum ThresholdType
-    {
-        Binary = 0,
-        BinaryInv = 1,
-        Trunc = 2,
-        ToZero = 3,
-        ToZeroInv = 4,
-        Otsu = 8
-    }
 }
 
 namespace Emgu.CV.ML.MlEnum

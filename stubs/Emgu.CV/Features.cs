@@ -15,15 +15,6 @@ namespace Emgu.CV.Util
 
         public int Size { get { return KeyPoints.Length; } }
 
-        public MKeyPoint this[int index]
-        {
-            get
-            {
-                var k = KeyPoints[index];
-                return new MKeyPoint { Point = new System.Drawing.PointF(k.Pt.X, k.Pt.Y), Size = k.Size, Angle = k.Angle, Response = k.Response, Octave = k.Octave, ClassId = k.ClassId };
-            }
-        }
-
         public void Dispose()
         {
         }

@@ -259,12 +259,6 @@ namespace Emgu.CV
             return new Image<Gray, TDepth>(dst);
         }
 
-        /// <summary>A copy of this image.</summary>
-        public Image<TColor, TDepth> Clone()
-        {
-            return new Image<TColor, TDepth>(CvMat.Clone());
-        }
-
         /// <summary>A copy of the region roi, clipped to the image.</summary>
         public Image<TColor, TDepth> Copy(Rectangle roi)
         {

@@ -28,8 +28,6 @@ namespace Emgu.CV
             Storage = new OpenCvSharp.FileStorage(source, (OpenCvSharp.FileStorage.Modes)flags, encoding);
         }
 
-        public bool IsOpened { get { return Storage != null && Storage.IsOpened(); } }
-
         /// <summary>The top-level node of that name (an empty node when there is none).</summary>
         public FileNode GetNode(string nodeName)
         {

@@ -67,10 +67,6 @@ namespace Emgu.CV.Structure
             scalar = new MCvScalar(blue, green, red);
         }
 
-        public Bgr(Color color) : this(color.B, color.G, color.R)
-        {
-        }
-
         public double Blue { get { return scalar.V0; } set { scalar.V0 = value; } }
 
         public double Green { get { return scalar.V1; } set { scalar.V1 = value; } }
@@ -152,13 +148,6 @@ namespace Emgu.CV.Structure
             Epsilon = eps;
         }
 
-        public MCvTermCriteria(int maxIteration)
-        {
-            Type = (int)OpenCvSharp.CriteriaTypes.MaxIter;
-            MaxIter = maxIteration;
-            Epsilon = 0;
-        }
-
         internal OpenCvSharp.TermCriteria ToTermCriteria()
         {
             return new OpenCvSharp.TermCriteria((OpenCvSharp.CriteriaTypes)Type, MaxIter, Epsilon);
@@ -213,16 +202,5 @@ namespace Emgu.CV.Structure
         public int Height;
         public int NChannels;
         public int WidthStep;
-    }
-
-    /// <summary>One key point.</summary>
-    public struct MKeyPoint
-    {
-        public PointF Point;
-        public float Size;
-        public float Angle;
-        public float Response;
-        public int Octave;
-        public int ClassId;
     }
 }

@@ -110,8 +110,6 @@ namespace Emgu.CV
             return OpenCvSharp.VideoWriter.FourCC(c1, c2, c3, c4);
         }
 
-        public bool IsOpened { get { return writer != null && writer.IsOpened(); } }
-
         public void Write(Mat frame)
         {
             writer.Write(frame.CvMat);
