@@ -180,6 +180,52 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
+        public void W2_BarcodeCameraListsTheCodesItReads()
+        {
+            string picture = Path.Combine(Path.GetTempPath(), $"belneren-qr-{Guid.NewGuid():N}.png");
+            string video = Path.ChangeExtension(picture, ".avi");
+            using (var bmp = new Bitmap(160, 120))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                using (var code = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 100, Height = 100, Margin = 1 } }.Write("BELNEREN-7"))
+                {
+                    g.Clear(Color.White);
+                    g.DrawImage(code, 30, 10);
+                }
+                bmp.Save(picture);
+            }
+            using (var frame = OpenCvSharp.Cv2.ImRead(picture))
+            using (var writer = new OpenCvSharp.VideoWriter(video, OpenCvSharp.FourCC.MJPG, 10, new OpenCvSharp.Size(160, 120), true))
+                for (int i = 0; i < 10; i++)
+                    writer.Write(frame);
+            var shape = new BELNEREN.Core.Models.Shape.Rectangle();
+            shape.AddPointFromGUI(new CPoint(20, 5));
+            shape.AddPointFromGUI(new CPoint(140, 115));
+            shape.ComparisonSettings.Settings.Add(new BELNEREN.Core.Models.Comparison.BELNERENSetting { ComparisonMethod = ComparisonMethod.GrayPoints });
+            var scene = new CameraScene("scene", 1, new BELNEREN.Core.Models.Image.CImage(picture, 255));
+            scene.AddShape(shape);
+            var camera = new Camera { ID = Guid.NewGuid().ToString(), Name = "Labels", Scenes = { scene } };
+            OnUiThread(() =>
+            {
+                using (var capture = OpenVirtualCamera(video))
+                using (var form = new Form { ClientSize = new Size(300, 300) })
+                {
+                    Session.CamerasVideoCaptures[camera] = capture;
+                    var control = new CaptureControl(camera) { Dock = DockStyle.Fill };
+                    form.Controls.Add(control);
+                    form.Show();
+                    Assert.True(control.IsBarcodeCamera);
+                    Assert.True(PumpUntil(() => control.IsOk, 5000));
+                    Assert.Equal(new KeyValuePair<string, string>(shape.Name, "BELNEREN-7"), Assert.Single(control.Barcodes));
+                    Assert.Equal("Detected barcodes:".T() + " BELNEREN-7", Find<Label>(control, "lblResults").Text);
+                    Session.CamerasVideoCaptures.Remove(camera);
+                }
+            });
+            File.Delete(video);
+            File.Delete(picture);
+        }
+
+        [Fact]
         public void W3_FrmBaseTextReachesItsHeader()
         {
             OnUiThread(() =>
