@@ -138,6 +138,26 @@ namespace BELNEREN.Tests
                     }
                 }
 
+                // The gray sibling from the same file, bytes and bitmap.
+                using (var grayFile = new GImage(file, 255))
+                using (var gray = fromFile.ToGray())
+                {
+                    IImage grayBytes = null, grayBitmap = null;
+                    grayFile.Bytes.CopyFromBytesTo(W, H, 1, 255, ref grayBytes);
+                    new Bitmap(file).CopyFromBitmapTo(1, ref grayBitmap);
+                    Assert.Equal(new[] { 1, 1, 1 }, new[] { grayFile.Channels, grayBytes.Channels, grayBitmap.Channels });
+                    Assert.Equal(grayFile.Bytes, grayBytes.Bytes);
+                    Assert.Equal(gray.GetAverage().I, grayFile.GetAverage().I, 1.0);
+                    Assert.Equal(gray.GetAverage().I, grayBitmap.GetAverage().I, 1.0);
+                    using (var turned = grayFile.Rotate(90, Color.White, false))
+                    using (var color = grayFile.ToColor())
+                    {
+                        Assert.Equal(new Size(H, W), turned.Size);
+                        Assert.Equal(3, color.Channels);
+                        Assert.Equal(grayFile.GetAverage().I, color.GetAverage().I, 0.5);
+                    }
+                }
+
                 // Brightness follows the pixels: a darker copy is darker.
                 using (var darker = fromFile.Clone())
                 {
@@ -265,6 +285,42 @@ namespace BELNEREN.Tests
 
             linked.LinkedShapeID = null;
             Assert.True(Compare(scene, shifted())[Name<Shp.Circle>()].Error);
+        }
+
+        /// <summary>12-bit frames (a uEye camera's range, PixelMaxValue 4095): the link is found, the scene judged and the closest reference picked.</summary>
+        [Fact]
+        public void TwelveBitFramesAreTrackedComparedAndSelected()
+        {
+            Func<Bitmap, double, IImage> twelveBit = (bmp, level) =>
+            {
+                using (var img = Img(bmp))
+                {
+                    var bytes = img.Bytes;
+                    for (int i = 0; i < bytes.Length; i += 2) BitConverter.GetBytes((ushort)Math.Min(4095, BitConverter.ToUInt16(bytes, i) * 16 * level)).CopyTo(bytes, i);
+                    IImage deep = null;
+                    bytes.CopyFromBytesTo(W, H, 3, 4095, ref deep);
+                    return deep;
+                }
+            };
+            var scene = new CameraScene("scene", 1, twelveBit(Picture(), 1));
+            var link = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 40, 40, 100, 100);
+            link.IsLinkShape = true;
+            link.MovementDistance = 20;
+            var linked = Shape<Shp.Rectangle>(ComparisonMethod.FeatureDedectionPoints, 20, 20, 150, 150);
+            linked.LinkedShapeID = link.ID;
+            linked.Name = "linked";
+            scene.AddShape(link);
+            scene.AddShape(linked);
+
+            var results = Compare(scene, twelveBit(Picture(move: g => g.TranslateTransform(6, -4)), 1));
+            Assert.Equal(new CPoint(6, -4), scene.LastShapesTransformations().Single().Transformation.Offset);
+            Assert.All(results.Values, r => Assert.False(r.Error));
+            Assert.True(Compare(scene, twelveBit(Picture(draw: Defect, move: g => g.TranslateTransform(6, -4)), 1))["linked"].Error);
+
+            GeneralSettingsHelper.GeneralSettings.ReferanceSelectionMethod = ReferanceSelectionMethod.ByBrightness;
+            scene.AddAlternativeImage(twelveBit(Picture(), 0.5));
+            scene.AddAlternativeImage(twelveBit(Picture(), 0.8));
+            Assert.Equal(1, ReferanceSelectionHelper.FindMostMatchingReferanceImage(twelveBit(Picture(), 0.75), scene.AllImagesData).Result);
         }
 
         [Fact]
@@ -405,6 +461,21 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
+        public void ExcludedChildShapeHidesItsAreaFromTheParent()
+        {
+            var scene = Scene(ComparisonMethod.GrayPoints);
+            var child = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 45, 45, 105, 105);
+            child.Name = "child";
+            child.ParentID = scene.Rectangles[0].ID;
+            child.ComparisonSettings.Settings[0].ComparisonType = ComparisonType.ExcludeFromComparison;
+            scene.AddShape(child);
+
+            var results = Compare(scene, Img(Picture(draw: Defect)));
+            Assert.False(results[Name<Shp.Rectangle>()].Error);
+            Assert.Equal(0, results["child"].TotalPoints);
+        }
+
+        [Fact]
         public void CaptureOfAnotherSizeIsNotCompared()
         {
             var scene = Scene(ComparisonMethod.GrayPoints);
@@ -412,6 +483,20 @@ namespace BELNEREN.Tests
             {
                 var results = Compare(scene, Img(new Bitmap(bmp)));
                 Assert.All(results.Values, r => Assert.Equal(0, r.TotalPoints));
+            }
+        }
+
+        [Fact]
+        public void DrawnCircleFollowsItsWidthAndHeight()
+        {
+            var circle = Shape<Shp.Circle>(ComparisonMethod.GrayPoints, 50, 80, 150, 120);
+            using (var image = new CImage(200, 200, 255))
+            {
+                image.SetZero();
+                image.Draw(image.Size, circle, null, null, false, false, false, false);
+                double Lit(int x, int y) => image.CloneRectangle(new Rectangle(x, y, 1, 1)).GetAverage().I;
+                Assert.True(Lit(circle.Rectangle.Right, circle.Center.Y) > 0 && Lit(circle.Center.X, circle.Rectangle.Bottom) > 0);
+                Assert.Equal(0, Lit(circle.Center.X, circle.Center.Y + circle.Width / 2));
             }
         }
 

@@ -1,6 +1,8 @@
 using BELNEREN.Core.Extensions;
 using BELNEREN.Core.Interfaces;
+using Emgu.CV;
 using Emgu.CV.CvEnum;
+using Emgu.CV.Structure;
 using System;
 using System.Drawing;
 using IImage = BELNEREN.Core.Interfaces.IImage;
@@ -27,6 +29,29 @@ namespace BELNEREN.Core.Models.Image
                 }
 
                 return Channels == 1 ? GImage.MIplImage.ImageData : CImage.MIplImage.ImageData;
+            }
+        }
+
+        /// <summary>
+        /// 8-bit copies for the OpenCV calls that work on 8 bits (matching, features, brightness, video,
+        /// bitmaps): the image's range 0..PixelMaxValue is scaled to 0..255, so 12- or 16-bit frames are
+        /// not clipped to white.
+        /// </summary>
+        protected Image<Bgr, byte> ToColor8()
+        {
+            return CImage.ConvertScale<byte>(255 / PixelMaxValue, 0);
+        }
+
+        protected Image<Gray, byte> ToGray8()
+        {
+            if (Channels == 1)
+            {
+                return GImage.ConvertScale<byte>(255 / PixelMaxValue, 0);
+            }
+
+            using (Image<Gray, ushort> gray = CImage.Convert<Gray, ushort>())
+            {
+                return gray.ConvertScale<byte>(255 / PixelMaxValue, 0);
             }
         }
 

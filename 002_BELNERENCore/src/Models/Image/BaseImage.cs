@@ -107,11 +107,11 @@ namespace BELNEREN.Core.Models.Image
 
                 if (Channels == 1)
                 {
-                    return GImage.Bitmap;
+                    using (Image<Gray, byte> gray = ToGray8()) return gray.Bitmap;
                 }
                 else
                 {
-                    return CImage.Bitmap;
+                    using (Image<Bgr, byte> color = ToColor8()) return color.Bitmap;
                 }
             }
         }
@@ -316,8 +316,8 @@ namespace BELNEREN.Core.Models.Image
             {
                 // A shape finds its transformation by its own ID or by its linked shape's ID, and
                 // its auto contrast by the shape named in its enhancement settings; a missing
-                // match passes null.
-                tasks.Add(Compare(capturedImage, shape, null,
+                // match passes null. The shapes whose parent it is go along as its children.
+                tasks.Add(Compare(capturedImage, shape, shapes.Where(x => x.ParentID == shape.ID).ToList(),
                     shapesTransformations?.FirstOrDefault(x => x.ShapeID == shape.ID || x.ShapeID == shape.LinkedShapeID),
                     shapesAutoContrast?.FirstOrDefault(x => x.ShapeID == shape.ImageEnhancementThresholds.AutoContrastShapeId))
                     .ContinueWith(t =>
@@ -1190,17 +1190,17 @@ namespace BELNEREN.Core.Models.Image
         /// <param name="writer"></param>
         public void WriteToVideo(VideoWriter writer)
         {
-            // Samples are cast to 8 bits; values above 255 saturate.
+            // Samples are scaled to 8 bits (0..PixelMaxValue to 0..255).
             if (Channels == 1)
             {
-                using (Image<Gray, byte> gray = GImage.Convert<Gray, byte>())
+                using (Image<Gray, byte> gray = ToGray8())
                 {
                     writer.Write(gray.Mat);
                 }
             }
             else
             {
-                using (Image<Bgr, byte> color = CImage.Convert<Bgr, byte>())
+                using (Image<Bgr, byte> color = ToColor8())
                 {
                     writer.Write(color.Mat);
                 }
@@ -1219,7 +1219,7 @@ namespace BELNEREN.Core.Models.Image
                 // descriptors.
                 using (SURF surf = new SURF(500, 4, 2, true))
                 {
-                    using (Image<Gray, byte> img = Channels == 1 ? GImage?.Convert<Gray, byte>() : CImage.Convert<Gray, byte>())
+                    using (Image<Gray, byte> img = ToGray8())
                     {
                         using (VectorOfKeyPoint kpts = new VectorOfKeyPoint())
                         {
@@ -1250,7 +1250,8 @@ namespace BELNEREN.Core.Models.Image
             {
                 // Average V channel after converting to 8-bit HSV, so the value lies in 0..255,
                 // not 0..100.
-                using (Image<Hsv, byte> color = GImage.Convert<Hsv, byte>())
+                using (Image<Gray, byte> gray = ToGray8())
+                using (Image<Hsv, byte> color = gray.Convert<Hsv, byte>())
                 {
                     Hsv avr = color.GetAverage();
                     return avr.Value;
@@ -1258,7 +1259,8 @@ namespace BELNEREN.Core.Models.Image
             }
             else
             {
-                using (Image<Hsv, byte> color = CImage.Convert<Hsv, byte>())
+                using (Image<Bgr, byte> color8 = ToColor8())
+                using (Image<Hsv, byte> color = color8.Convert<Hsv, byte>())
                 {
                     return color.GetAverage().Value;
                 }
