@@ -125,9 +125,7 @@ namespace BELNEREN.Core.Helpers
                 var a1 = Math.Atan2(l1, l2);
                 var a2 = Math.Atan2(l3, l4);
 
-                // Wrapped into (-180, 180], so a turn either way across the +-180 line stays small.
-                var a = (a2 - a1).ConvertToDegree();
-                return a > 180 ? a - 360 : a <= -180 ? a + 360 : a;
+                return (a2 - a1).ConvertToDegree();
             }
             catch
             {
