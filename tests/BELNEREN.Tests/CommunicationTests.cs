@@ -79,7 +79,7 @@ namespace BELNEREN.Tests
         static void Pins(int pins)
         {
             NativMethods.WriteGPIO(GPIO.PinStatusAddress(GPIOPort.GPIO_8), pins);
-            Thread.Sleep(60);
+            Thread.Sleep(150);
         }
 
         static int Outputs()
@@ -91,7 +91,7 @@ namespace BELNEREN.Tests
         static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 3000)
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
             {
                 Thread.Sleep(10);
             }

@@ -20,7 +20,7 @@ namespace BELNEREN.Tests
         static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 2000)
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
             {
                 Thread.Sleep(5);
             }

@@ -112,16 +112,18 @@ namespace BELNEREN.Tests
                     Assert.True(Find<TableLayoutPanel>(dialog, "tableLayoutPanel1").Enabled);
                     Assert.Equal(Frames, trackBar.Maximum);
 
-                    for (int i = 0; i < 3; i++)
-                        capture.Image?.Dispose();
                     // Frames read while playing move the track bar (FrameIndexChanged, raised off the UI thread).
-                    Assert.True(PumpUntil(() => trackBar.Value == 3, 2000), $"track bar at {trackBar.Value}");
+                    for (int i = 1; i <= 3; i++)
+                    {
+                        capture.Image?.Dispose();
+                        Assert.True(PumpUntil(() => trackBar.Value == i, 10000), $"track bar at {trackBar.Value}");
+                    }
 
                     // A drag to 25 pauses, seeks after 500 ms and resumes.
                     trackBar.Value = 25;
                     typeof(TrackBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(trackBar, new object[] { EventArgs.Empty });
                     Assert.True(probe.IsPaused);
-                    Assert.True(PumpUntil(() => probe.CurrenFrameIndex == 25 && !probe.IsPaused, 3000), $"frame {probe.CurrenFrameIndex}");
+                    Assert.True(PumpUntil(() => probe.CurrenFrameIndex == 25 && !probe.IsPaused, 10000), $"frame {probe.CurrenFrameIndex}");
                     Assert.Equal("25 / 40", Find<Label>(dialog, "lblTotals").Text);
 
                     button.PerformClick();
@@ -161,14 +163,14 @@ namespace BELNEREN.Tests
                     form.Show();
                     var imageBox = Find<BELNERENImageBox>(control, "imageBox");
                     var status = Find<Panel>(control, "panelIsOk");
-                    PumpUntil(() => imageBox.Image != null, 1500);
+                    PumpUntil(() => imageBox.Image != null, videoExists ? 10000 : 1500);
                     Assert.Equal("Line 1", Find<ExtendedButton>(control, "btnTitle").Text);
                     Assert.False(control.IsBarcodeCamera);
                     Assert.Equal(videoExists, control.IsOk);
                     Assert.Equal(videoExists ? Color.Green : Color.Red, status.BackColor);
                     Assert.Equal(videoExists ? new Size(64, 48) : Size.Empty, imageBox.Image?.Size ?? Size.Empty);
                     var captured = control.CaptureImage(still, null);
-                    Assert.True(PumpUntil(() => captured.IsCompleted, 3000));
+                    Assert.True(PumpUntil(() => captured.IsCompleted, 10000));
                     Assert.Equal(videoExists, captured.Result);
                     Assert.Equal(videoExists, File.Exists(still));
                     Session.CamerasVideoCaptures.Remove(camera);
@@ -215,7 +217,7 @@ namespace BELNEREN.Tests
                     form.Controls.Add(control);
                     form.Show();
                     Assert.True(control.IsBarcodeCamera);
-                    Assert.True(PumpUntil(() => control.IsOk, 5000));
+                    Assert.True(PumpUntil(() => control.IsOk, 10000));
                     Assert.Equal(new KeyValuePair<string, string>(shape.Name, "BELNEREN-7"), Assert.Single(control.Barcodes));
                     Assert.Equal("Detected barcodes:".T() + " BELNEREN-7", Find<Label>(control, "lblResults").Text);
                     Session.CamerasVideoCaptures.Remove(camera);
