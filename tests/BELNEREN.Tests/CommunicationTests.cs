@@ -50,9 +50,6 @@ namespace BELNEREN.Tests
             events.Enqueue(e);
             if (e.Type == CommunicationEventType.CompareRole && verdicts.TryGetValue(e.Role.Number, out bool ok))
             {
-                // A real compare takes a moment; the mould link sets its next step only after raising the
-                // request, so an instant answer would find the old step (see the README).
-                Thread.Sleep(50);
                 CommunicationManager.Send(new ComparisonSendData { Role = e.Role, IsError = !ok });
                 CommunicationManager.Free();
             }
@@ -125,6 +122,23 @@ namespace BELNEREN.Tests
             WaitFor(() => events.Any(x => x.Type == CommunicationEventType.MoldStatus && x.MoldStep == 1 && x.RejectCount == 1));
             Assert.Contains(events, x => x.Type == CommunicationEventType.MoldStatus && x.MoldStep == 1 && x.PassCount == 0 && x.RejectCount == 1);
             Assert.Equal("Part rejected", events.Single(x => x.Type == CommunicationEventType.Message).Message);
+        }
+
+        [Fact]
+        public void M3AMouldRoleMissingFromTheProjectGivesTheMouldErrorAndTheLinkGoesOn()
+        {
+            var settings = new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO };
+            settings.MoldOverGPIOSettings.Model = MoldModel.Model3;
+            settings.MoldOverGPIOSettings.MoldRoleNumber = 9;
+            settings.MoldOverGPIOSettings.IRLedGPIOBit = -1;     // no IR LED: bit 7 is the alarm output
+            Store(settings);
+            Pins(0b0101);
+            Assert.True(CommunicationManager.Start());
+            Pins(0b0010);                            // mould open, ejectors backward: role 9 is asked for
+            WaitFor(() => events.Any(x => x.Type == CommunicationEventType.Message));
+            Assert.Equal("Check the mold", events.Single(x => x.Type == CommunicationEventType.Message).Message);
+            Assert.Equal(0b0111_0000, Outputs());    // alarm on, press locked, reject off
+            Assert.Empty(ComparedRoles());
         }
 
         [Fact]

@@ -436,11 +436,11 @@ namespace BELNEREN.Communication.Helpers
                 // The result is cleared before the request so a stale reply cannot complete step
                 // 3.
                 MoldRoleResult = "";
+                MoldStep = 3;
                 DoAction(new MoldOverGPIOEventArgs(MoldOverGPIOEventType.Compare)
                 {
                     RoleNumber = MoldRoleNumber
                 });
-                MoldStep = 3;
                 CheckMoldState();
             }
 
@@ -491,11 +491,11 @@ namespace BELNEREN.Communication.Helpers
                     EnableEjectorsForward = false;
                 }
                 PartRoleResult = "";
+                MoldStep = 6;
                 DoAction(new MoldOverGPIOEventArgs(MoldOverGPIOEventType.Compare)
                 {
                     RoleNumber = PartRoleNumber
                 });
-                MoldStep = 6;
                 CheckMoldState();
             }
 
@@ -576,11 +576,11 @@ namespace BELNEREN.Communication.Helpers
                     EnableEjectorsForward = false;
                 }
                 MoldRoleResult = "";
+                MoldStep = 3;
                 DoAction(new MoldOverGPIOEventArgs(MoldOverGPIOEventType.Compare)
                 {
                     RoleNumber = MoldRoleNumber
                 });
-                MoldStep = 3;
                 CheckMoldState();
             }
 
@@ -627,11 +627,11 @@ namespace BELNEREN.Communication.Helpers
                     EnableEjectorsForward = false;
                 }
                 PartRoleResult = "";
+                MoldStep = 6;
                 DoAction(new MoldOverGPIOEventArgs(MoldOverGPIOEventType.Compare)
                 {
                     RoleNumber = PartRoleNumber
                 });
-                MoldStep = 6;
                 CheckMoldState();
             }
 
@@ -710,11 +710,11 @@ namespace BELNEREN.Communication.Helpers
                     EnableEjectorsForward = true;
                 }
                 MoldRoleResult = "";
+                MoldStep = 3;
                 DoAction(new MoldOverGPIOEventArgs(MoldOverGPIOEventType.Compare)
                 {
                     RoleNumber = MoldRoleNumber
                 });
-                MoldStep = 3;
                 CheckMoldState();
             }
 
@@ -757,11 +757,11 @@ namespace BELNEREN.Communication.Helpers
             if (MoldStep == 5 && IsEjectorsBackward)
             {
                 PartRoleResult = "";
+                MoldStep = 6;
                 DoAction(new MoldOverGPIOEventArgs(MoldOverGPIOEventType.Compare)
                 {
                     RoleNumber = PartRoleNumber
                 });
-                MoldStep = 6;
                 CheckMoldState();
             }
 
