@@ -206,7 +206,7 @@ namespace Emgu.CV
 
         /// <summary>
         /// Converts to an image of the given colour and depth: channels by colour conversion (1 channel is gray,
-        /// 3 are BGR, 4 are BGRA), depth by a plain saturating cast.
+        /// 3 are BGR, 4 are BGRA), depth as ColorConversion.ToDepth does.
         /// </summary>
         public Image<TColor, TDepth> ToImage<TColor, TDepth>(bool tryShareData = false)
             where TColor : struct, IColor
@@ -293,8 +293,34 @@ namespace Emgu.CV
         }
 
         /// <summary>
-        /// A new matrix in the target colour and depth. The depth is cast first (saturating, no scaling),
-        /// then the colour converted, except when the target is deeper than 8-bit and the source colour needs no
+        /// The depth step of a conversion. To 8 bits from a deeper depth, an image whose values leave 0..255 is
+        /// mapped from its own minimum..maximum (all channels together) onto 0..255; otherwise the values are
+        /// copied as they are. To other depths it is a plain saturating cast.
+        /// </summary>
+        internal static OpenCvSharp.Mat ToDepth(OpenCvSharp.Mat src, int depth)
+        {
+            double scale = 1, shift = 0;
+            if (depth == OpenCvSharp.MatType.CV_8U && src.Depth() != OpenCvSharp.MatType.CV_8U)
+            {
+                using (var all = src.Reshape(1))
+                {
+                    OpenCvSharp.Cv2.MinMaxLoc(all, out double min, out double max);
+                    if (max > 255 || min < 0)
+                    {
+                        scale = max > min ? 255 / (max - min) : 0;
+                        shift = -min * scale;
+                    }
+                }
+            }
+
+            var result = new OpenCvSharp.Mat();
+            src.ConvertTo(result, OpenCvSharp.MatType.MakeType(depth, src.Channels()), scale, shift);
+            return result;
+        }
+
+        /// <summary>
+        /// A new matrix in the target colour and depth. The depth step (ToDepth) comes first, then the colour
+        /// is converted, except when the target is deeper than 8-bit and the source colour needs no
         /// 8-bit step: then the colour is converted at the source depth.
         /// </summary>
         internal static OpenCvSharp.Mat Convert(OpenCvSharp.Mat src, Kind from, Kind to, OpenCvSharp.MatType depth)
@@ -305,9 +331,7 @@ namespace Emgu.CV
 
             if (steps.Length == 0)
             {
-                result = new OpenCvSharp.Mat();
-                src.ConvertTo(result, OpenCvSharp.MatType.MakeType(depth.Depth, src.Channels()));
-                return result;
+                return ToDepth(src, depth.Depth);
             }
 
             bool depthFirst = src.Depth() != depth.Depth && (depth.Depth == OpenCvSharp.MatType.CV_8U || depth.Depth == OpenCvSharp.MatType.CV_32F
@@ -315,9 +339,7 @@ namespace Emgu.CV
 
             if (depthFirst)
             {
-                var d = new OpenCvSharp.Mat();
-                src.ConvertTo(d, OpenCvSharp.MatType.MakeType(depth.Depth, src.Channels()));
-                current = d;
+                current = ToDepth(src, depth.Depth);
             }
 
             foreach (var code in steps)
@@ -333,8 +355,7 @@ namespace Emgu.CV
 
             if (current.Depth() != depth.Depth)
             {
-                result = new OpenCvSharp.Mat();
-                current.ConvertTo(result, OpenCvSharp.MatType.MakeType(depth.Depth, current.Channels()));
+                result = ToDepth(current, depth.Depth);
                 if (current != src)
                 {
                     current.Dispose();

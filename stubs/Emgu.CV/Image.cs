@@ -93,7 +93,7 @@ namespace Emgu.CV
         }
 
         /// <summary>
-        /// Loads an image file; its colour is converted to TColor and its depth cast (saturating, no scaling) to TDepth.
+        /// Loads an image file; its colour is converted to TColor and its depth converted to TDepth (see Convert).
         /// </summary>
         public Image(string fileName)
         {
@@ -129,7 +129,7 @@ namespace Emgu.CV
         }
 
         /// <summary>
-        /// The image as a 24-bit Bitmap: converted to BGR and cast to 8 bits (saturating, no scaling). Set copies a
+        /// The image as a 24-bit Bitmap: converted to BGR at 8 bits as Convert does. Set copies a
         /// Bitmap in, converted to this colour and depth, resizing this image to the Bitmap's size when they differ.
         /// </summary>
         public Bitmap Bitmap
@@ -226,7 +226,10 @@ namespace Emgu.CV
             return c;
         }
 
-        /// <summary>A copy in another colour and depth (the depth cast saturating, without scaling).</summary>
+        /// <summary>
+        /// A copy in another colour and depth. To 8 bits from a deeper depth, an image whose values leave 0..255 is
+        /// mapped from its own minimum..maximum onto 0..255, otherwise copied as it is; other depths are cast.
+        /// </summary>
         public Image<TOtherColor, TOtherDepth> Convert<TOtherColor, TOtherDepth>()
             where TOtherColor : struct, IColor
             where TOtherDepth : new()

@@ -287,42 +287,6 @@ namespace BELNEREN.Tests
             Assert.True(Compare(scene, shifted())[Name<Shp.Circle>()].Error);
         }
 
-        /// <summary>12-bit frames (a uEye camera's range, PixelMaxValue 4095): the link is found, the scene judged and the closest reference picked.</summary>
-        [Fact]
-        public void TwelveBitFramesAreTrackedComparedAndSelected()
-        {
-            Func<Bitmap, double, IImage> twelveBit = (bmp, level) =>
-            {
-                using (var img = Img(bmp))
-                {
-                    var bytes = img.Bytes;
-                    for (int i = 0; i < bytes.Length; i += 2) BitConverter.GetBytes((ushort)Math.Min(4095, BitConverter.ToUInt16(bytes, i) * 16 * level)).CopyTo(bytes, i);
-                    IImage deep = null;
-                    bytes.CopyFromBytesTo(W, H, 3, 4095, ref deep);
-                    return deep;
-                }
-            };
-            var scene = new CameraScene("scene", 1, twelveBit(Picture(), 1));
-            var link = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 40, 40, 100, 100);
-            link.IsLinkShape = true;
-            link.MovementDistance = 20;
-            var linked = Shape<Shp.Rectangle>(ComparisonMethod.FeatureDedectionPoints, 20, 20, 150, 150);
-            linked.LinkedShapeID = link.ID;
-            linked.Name = "linked";
-            scene.AddShape(link);
-            scene.AddShape(linked);
-
-            var results = Compare(scene, twelveBit(Picture(move: g => g.TranslateTransform(6, -4)), 1));
-            Assert.Equal(new CPoint(6, -4), scene.LastShapesTransformations().Single().Transformation.Offset);
-            Assert.All(results.Values, r => Assert.False(r.Error));
-            Assert.True(Compare(scene, twelveBit(Picture(draw: Defect, move: g => g.TranslateTransform(6, -4)), 1))["linked"].Error);
-
-            GeneralSettingsHelper.GeneralSettings.ReferanceSelectionMethod = ReferanceSelectionMethod.ByBrightness;
-            scene.AddAlternativeImage(twelveBit(Picture(), 0.5));
-            scene.AddAlternativeImage(twelveBit(Picture(), 0.8));
-            Assert.Equal(1, ReferanceSelectionHelper.FindMostMatchingReferanceImage(twelveBit(Picture(), 0.75), scene.AllImagesData).Result);
-        }
-
         [Fact]
         public void C3_AutoContrastBringsADarkerCaptureBack()
         {

@@ -33,29 +33,6 @@ namespace BELNEREN.Core.Models.Image
         }
 
         /// <summary>
-        /// 8-bit copies for the OpenCV calls that work on 8 bits (matching, features, brightness, video,
-        /// bitmaps): the image's range 0..PixelMaxValue is scaled to 0..255, so 12- or 16-bit frames are
-        /// not clipped to white.
-        /// </summary>
-        protected Image<Bgr, byte> ToColor8()
-        {
-            return CImage.ConvertScale<byte>(255 / PixelMaxValue, 0);
-        }
-
-        protected Image<Gray, byte> ToGray8()
-        {
-            if (Channels == 1)
-            {
-                return GImage.ConvertScale<byte>(255 / PixelMaxValue, 0);
-            }
-
-            using (Image<Gray, ushort> gray = CImage.Convert<Gray, ushort>())
-            {
-                return gray.ConvertScale<byte>(255 / PixelMaxValue, 0);
-            }
-        }
-
-        /// <summary>
         /// Writes text with its baseline starting at (x, y).
         /// </summary>
         public void Draw(string text, int x, int y, Color color)

@@ -107,11 +107,11 @@ namespace BELNEREN.Core.Models.Image
 
                 if (Channels == 1)
                 {
-                    using (Image<Gray, byte> gray = ToGray8()) return gray.Bitmap;
+                    return GImage.Bitmap;
                 }
                 else
                 {
-                    using (Image<Bgr, byte> color = ToColor8()) return color.Bitmap;
+                    return CImage.Bitmap;
                 }
             }
         }
@@ -1190,17 +1190,17 @@ namespace BELNEREN.Core.Models.Image
         /// <param name="writer"></param>
         public void WriteToVideo(VideoWriter writer)
         {
-            // Samples are scaled to 8 bits (0..PixelMaxValue to 0..255).
+            // Samples are scaled to 8 bits from the frame's own range when it leaves 0..255.
             if (Channels == 1)
             {
-                using (Image<Gray, byte> gray = ToGray8())
+                using (Image<Gray, byte> gray = GImage.Convert<Gray, byte>())
                 {
                     writer.Write(gray.Mat);
                 }
             }
             else
             {
-                using (Image<Bgr, byte> color = ToColor8())
+                using (Image<Bgr, byte> color = CImage.Convert<Bgr, byte>())
                 {
                     writer.Write(color.Mat);
                 }
@@ -1219,7 +1219,7 @@ namespace BELNEREN.Core.Models.Image
                 // descriptors.
                 using (SURF surf = new SURF(500, 4, 2, true))
                 {
-                    using (Image<Gray, byte> img = ToGray8())
+                    using (Image<Gray, byte> img = Channels == 1 ? GImage?.Convert<Gray, byte>() : CImage.Convert<Gray, byte>())
                     {
                         using (VectorOfKeyPoint kpts = new VectorOfKeyPoint())
                         {
@@ -1250,8 +1250,7 @@ namespace BELNEREN.Core.Models.Image
             {
                 // Average V channel after converting to 8-bit HSV, so the value lies in 0..255,
                 // not 0..100.
-                using (Image<Gray, byte> gray = ToGray8())
-                using (Image<Hsv, byte> color = gray.Convert<Hsv, byte>())
+                using (Image<Hsv, byte> color = GImage.Convert<Hsv, byte>())
                 {
                     Hsv avr = color.GetAverage();
                     return avr.Value;
@@ -1259,8 +1258,7 @@ namespace BELNEREN.Core.Models.Image
             }
             else
             {
-                using (Image<Bgr, byte> color8 = ToColor8())
-                using (Image<Hsv, byte> color = color8.Convert<Hsv, byte>())
+                using (Image<Hsv, byte> color = CImage.Convert<Hsv, byte>())
                 {
                     return color.GetAverage().Value;
                 }

@@ -77,8 +77,8 @@ namespace BELNEREN.Core.Models.Image
                 {
                     // Matching runs on 8-bit copies of both images. The threshold is therefore
                     // compared with the peak score the chosen method gives for those copies.
-                    using (Image<Bgr, byte> temp = ctemp.ToColor8())
-                    using (Image<Bgr, byte> src = csearch.ToColor8())
+                    using (Image<Bgr, byte> temp = ctemp.CImage.Convert<Bgr, byte>())
+                    using (Image<Bgr, byte> src = csearch.CImage.Convert<Bgr, byte>())
                     {
                         List<CPoint> offsets = new List<CPoint>();
                         // With DoubleCheckLink set, the loop runs twice: first with CcorrNormed
@@ -645,8 +645,8 @@ namespace BELNEREN.Core.Models.Image
             {
                 await Task.Run(() =>
                 {
-                    using (Image<Bgr, byte> fea1 = ctemp.ToColor8())
-                    using (Image<Bgr, byte> fea2 = csearch.ToColor8())
+                    using (Image<Bgr, byte> fea1 = ctemp.CImage.Convert<Bgr, byte>())
+                    using (Image<Bgr, byte> fea2 = csearch.CImage.Convert<Bgr, byte>())
                     {
                         using (var result = fea2.MatchTemplate(fea1, TemplateMatchingType.CcoeffNormed))
                         {
