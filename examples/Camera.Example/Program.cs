@@ -30,17 +30,18 @@ namespace Camera.Example
             return null;
         }
 
-        static int Main(string[] args)
+        /// <summary>Plays, pauses and seeks a virtual camera over the video, and records ten of its frames.</summary>
+        static void Virtual(string video, string output)
         {
-            string video = Path.GetFullPath(args.Length > 0 ? args[0] : "sample.avi");
-            string output = Path.GetFullPath(args.Length > 1 ? args[1] : "out");
-            Directory.CreateDirectory(output);
-
-            // Virtual camera over a video file, with its controller.
             using (var camera = new CameraCapture(CameraType.Virtual, 0, null, null, video))
             using (var controller = new VirtualCameraCaptureController(camera))
             {
                 Console.WriteLine($"Virtual: opened {camera.IsOpened}, {camera.Width}x{camera.Height}, {controller.TotalFrames} frames");
+                if (!camera.IsOpened)
+                {
+                    Console.WriteLine("  no video to play: going on with the other cameras");
+                    return;
+                }
                 controller.StateChanged += (s, paused) => Console.WriteLine($"  state changed: paused {paused}");
                 for (int i = 0; i < 3; i++)
                 {
@@ -81,6 +82,16 @@ namespace Camera.Example
                 }
                 Thread.Sleep(200);
             }
+        }
+
+        static int Main(string[] args)
+        {
+            string video = Path.GetFullPath(args.Length > 0 ? args[0] : "sample.avi");
+            string output = Path.GetFullPath(args.Length > 1 ? args[1] : "out");
+            Directory.CreateDirectory(output);
+
+            // Virtual camera over a video file, with its controller.
+            Virtual(video, output);
 
             // A webcam (device 0): none on this machine.
             using (var webcam = new CameraCapture(CameraType.Normal, 0, null, null, null))

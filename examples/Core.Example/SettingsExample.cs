@@ -45,6 +45,9 @@ namespace Core.Example
             result |= Logs();
             Translation();
             Services();
+            // AppSettingsHelper writes a change made within 500 ms of its last save only in its second save,
+            // 500 ms later: wait for it, so Settings.set holds every value set here.
+            Thread.Sleep(1000);
             return result;
         }
 

@@ -119,9 +119,13 @@ namespace BELNEREN.Tests
                         Assert.True(PumpUntil(() => trackBar.Value == i, 10000), $"track bar at {trackBar.Value}");
                     }
 
+                    Action<int> drag = value =>
+                    {
+                        trackBar.Value = value;
+                        typeof(TrackBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(trackBar, new object[] { EventArgs.Empty });
+                    };
                     // A drag to 25 pauses, seeks after 500 ms and resumes.
-                    trackBar.Value = 25;
-                    typeof(TrackBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(trackBar, new object[] { EventArgs.Empty });
+                    drag(25);
                     Assert.True(probe.IsPaused);
                     Assert.True(PumpUntil(() => probe.CurrenFrameIndex == 25 && !probe.IsPaused, 10000), $"frame {probe.CurrenFrameIndex}");
                     Assert.Equal("25 / 40", Find<Label>(dialog, "lblTotals").Text);
@@ -138,6 +142,11 @@ namespace BELNEREN.Tests
                     Assert.Equal(ColorHelper.FlatRed, button.BackColor);
                     capture.Image?.Dispose();
                     Assert.Equal(26, probe.CurrenFrameIndex);
+
+                    // The far end of the track bar seeks to the last frame.
+                    Assert.True(PumpUntil(() => trackBar.Value == 26, 10000), $"track bar at {trackBar.Value}");
+                    drag(Frames);
+                    Assert.True(PumpUntil(() => probe.CurrenFrameIndex == Frames - 1 && !probe.IsPaused, 10000), $"frame {probe.CurrenFrameIndex}");
                     dialog.Close();
                 }
             });

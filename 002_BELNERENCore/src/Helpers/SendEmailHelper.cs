@@ -13,8 +13,8 @@ namespace BELNEREN.Core.Helpers
     {
         private const string Default_Api_Key = "SENDGRID_API_KEY_PLACEHOLDER";
         /// <summary>
-        /// Returns false for an empty recipient or any exception; true once the send call
-        /// completes, whatever status code is returned.
+        /// Returns false for an empty recipient or any exception; otherwise whether the service
+        /// answered with a success status code.
         /// </summary>
         public static async Task<bool> SendAsync(string toEmail, string subject, string htmlContent, string plainTextContent = "", List<string> attachmentFilesPaths = null)
         {
@@ -41,7 +41,7 @@ namespace BELNEREN.Core.Helpers
                     });
                 }
                 var response = await client.SendEmailAsync(msg);
-                return true;
+                return response.IsSuccessStatusCode;
             }
             catch
             {

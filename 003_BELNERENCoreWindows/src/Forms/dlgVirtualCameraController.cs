@@ -113,7 +113,7 @@ namespace BELNEREN.Core.Windows.Forms
             // A newer scroll position has superseded this one; that later call will seek and
             // resume.
             if (v != tbPlay.Value) return;
-            Controller.CurrenFrameIndex = v;
+            Controller.CurrenFrameIndex = Math.Min(v, Controller.TotalFrames - 1);
             if (toResum) { Controller.Resum(); toResum = false; };
         }
 
