@@ -29,9 +29,9 @@ namespace GPIOWrapper
         Bit_5,
         Bit_6,
         Bit_7,
-        // Names the callers use: _0 to _7 and Bit0 to Bit7.
+        // Names the callers use: _0 to _7 and Bit0 to Bit4.
         _0 = Bit_0, _1 = Bit_1, _2 = Bit_2, _3 = Bit_3, _4 = Bit_4, _5 = Bit_5, _6 = Bit_6, _7 = Bit_7,
-        Bit0 = Bit_0, Bit1 = Bit_1, Bit2 = Bit_2, Bit3 = Bit_3, Bit4 = Bit_4, Bit5 = Bit_5, Bit6 = Bit_6, Bit7 = Bit_7
+        Bit0 = Bit_0, Bit1 = Bit_1, Bit2 = Bit_2, Bit3 = Bit_3, Bit4 = Bit_4
     }
     
     /// <summary>

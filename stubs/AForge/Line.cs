@@ -13,10 +13,7 @@ namespace AForge.Math.Geometry
         private readonly float k;
         private readonly float b;
 
-        public float Slope => k;
-        public float Intercept => b;
         public bool IsVertical => float.IsInfinity(k);
-        public bool IsHorizontal => k == 0;
 
         private Line(float slope, float intercept)
         {

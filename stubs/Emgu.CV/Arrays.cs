@@ -228,13 +228,12 @@ namespace Emgu.CV
     /// <summary>The colour conversions between the colour types of the images.</summary>
     internal static class ColorConversion
     {
-        internal enum Kind { Gray, Bgr, Rgb, Hsv, Bgra }
+        internal enum Kind { Gray, Bgr, Hsv, Bgra }
 
         internal static Kind KindOf(Type t)
         {
             if (t == typeof(Gray)) return Kind.Gray;
             if (t == typeof(Bgr)) return Kind.Bgr;
-            if (t == typeof(Rgb)) return Kind.Rgb;
             if (t == typeof(Hsv)) return Kind.Hsv;
             throw new NotSupportedException("Colour not supported: " + t);
         }
@@ -261,22 +260,14 @@ namespace Emgu.CV
             {
                 case Kind.Gray:
                     if (to == Kind.Bgr) return new[] { OpenCvSharp.ColorConversionCodes.GRAY2BGR };
-                    if (to == Kind.Rgb) return new[] { OpenCvSharp.ColorConversionCodes.GRAY2RGB };
                     break;
                 case Kind.Bgr:
                     if (to == Kind.Gray) return new[] { OpenCvSharp.ColorConversionCodes.BGR2GRAY };
-                    if (to == Kind.Rgb) return new[] { OpenCvSharp.ColorConversionCodes.BGR2RGB };
                     if (to == Kind.Hsv) return new[] { OpenCvSharp.ColorConversionCodes.BGR2HSV };
                     if (to == Kind.Bgra) return new[] { OpenCvSharp.ColorConversionCodes.BGR2BGRA };
                     break;
-                case Kind.Rgb:
-                    if (to == Kind.Gray) return new[] { OpenCvSharp.ColorConversionCodes.RGB2GRAY };
-                    if (to == Kind.Bgr) return new[] { OpenCvSharp.ColorConversionCodes.RGB2BGR };
-                    if (to == Kind.Hsv) return new[] { OpenCvSharp.ColorConversionCodes.RGB2HSV };
-                    break;
                 case Kind.Hsv:
                     if (to == Kind.Bgr) return new[] { OpenCvSharp.ColorConversionCodes.HSV2BGR };
-                    if (to == Kind.Rgb) return new[] { OpenCvSharp.ColorConversionCodes.HSV2RGB };
                     break;
                 case Kind.Bgra:
                     if (to == Kind.Bgr) return new[] { OpenCvSharp.ColorConversionCodes.BGRA2BGR };

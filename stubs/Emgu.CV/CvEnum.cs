@@ -17,30 +17,14 @@ namespace Emgu.CV.CvEnum
     /// <summary>Video capture properties.</summary>
     public enum CapProp
     {
-        PosMsec = 0,
         PosFrames = 1,
-        PosAviRatio = 2,
         FrameWidth = 3,
         FrameHeight = 4,
         Fps = 5,
-        FourCC = 6,
         FrameCount = 7,
-        Format = 8,
-        Mode = 9,
         Brightness = 10,
         Contrast = 11,
-        Saturation = 12,
-        Hue = 13,
-        Gain = 14,
-        Exposure = 15,
-        ConvertRgb = 16,
-        WhiteBalanceBlueU = 17,
-        Rectification = 18,
-        Monochrome = 19,
-        Sharpness = 20,
-        AutoExposure = 21,
-        Gamma = 22,
-        Temperature = 23
+        Sharpness = 20
     }
 
     public enum Inter
@@ -62,21 +46,13 @@ namespace Emgu.CV.CvEnum
 
     public enum FontFace
     {
-        HersheySimplex = 0,
-        HersheyPlain = 1,
-        HersheyDuplex = 2,
-        HersheyComplex = 3,
-        HersheyTriplex = 4,
         HersheyComplexSmall = 5,
-        HersheyScriptSimplex = 6,
-        HersheyScriptComplex = 7
+        HersheyScriptSimplex = 6
     }
 
     public enum TemplateMatchingType
     {
-        Sqdiff = 0,
         SqdiffNormed = 1,
-        Ccorr = 2,
         CcorrNormed = 3,
         Ccoeff = 4,
         CcoeffNormed = 5
@@ -84,13 +60,7 @@ namespace Emgu.CV.CvEnum
 
     public enum HistogramCompMethod
     {
-        Correl = 0,
-        Chisqr = 1,
-        Intersect = 2,
-        Bhattacharyya = 3,
-        Hellinger = 3,
-        ChisqrAlt = 4,
-        KldDiv = 5
+        Correl = 0
     }
 }
 

@@ -237,12 +237,12 @@ namespace Emgu.CV
             return new Image<TOtherColor, TOtherDepth>(ColorConversion.Convert(CvMat, kind, ColorConversion.KindOf(typeof(TOtherColor)), CvArrays.Depth(typeof(TOtherDepth))));
         }
 
-        /// <summary>The image header: the address of the first pixel (rows are not padded), size and row length.</summary>
+        /// <summary>The image header: the address of the first pixel (rows are not padded).</summary>
         public MIplImage MIplImage
         {
             get
             {
-                return new MIplImage { ImageData = CvMat.Data, Width = Width, Height = Height, NChannels = NumberOfChannels, WidthStep = (int)CvMat.Step() };
+                return new MIplImage { ImageData = CvMat.Data };
             }
         }
 

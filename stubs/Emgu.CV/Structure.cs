@@ -5,12 +5,10 @@ using System.Drawing;
 
 namespace Emgu.CV.Structure
 {
-    /// <summary>A colour type of an image: its channel values as a scalar and its channel count.</summary>
+    /// <summary>A colour type of an image: its channel values as a scalar.</summary>
     public interface IColor
     {
         MCvScalar MCvScalar { get; set; }
-
-        int Dimension { get; }
     }
 
     /// <summary>Up to four double values.</summary>
@@ -53,8 +51,6 @@ namespace Emgu.CV.Structure
         public double Intensity { get { return scalar.V0; } set { scalar.V0 = value; } }
 
         public MCvScalar MCvScalar { get { return scalar; } set { scalar = value; } }
-
-        public int Dimension { get { return 1; } }
     }
 
     /// <summary>Three channels in the order blue, green, red.</summary>
@@ -74,29 +70,12 @@ namespace Emgu.CV.Structure
         public double Red { get { return scalar.V2; } set { scalar.V2 = value; } }
 
         public MCvScalar MCvScalar { get { return scalar; } set { scalar = value; } }
-
-        public int Dimension { get { return 3; } }
     }
 
-    /// <summary>Three channels in the order red, green, blue.</summary>
+    /// <summary>Three channels in the order red, green, blue: only named by an unused alias in ColorComparer.</summary>
     public struct Rgb : IColor
     {
-        private MCvScalar scalar;
-
-        public Rgb(double red, double green, double blue)
-        {
-            scalar = new MCvScalar(red, green, blue);
-        }
-
-        public double Red { get { return scalar.V0; } set { scalar.V0 = value; } }
-
-        public double Green { get { return scalar.V1; } set { scalar.V1 = value; } }
-
-        public double Blue { get { return scalar.V2; } set { scalar.V2 = value; } }
-
-        public MCvScalar MCvScalar { get { return scalar; } set { scalar = value; } }
-
-        public int Dimension { get { return 3; } }
+        public MCvScalar MCvScalar { get; set; }
     }
 
     /// <summary>Three channels: hue, saturation, value (8-bit images: hue 0..180, the others 0..255).</summary>
@@ -104,20 +83,9 @@ namespace Emgu.CV.Structure
     {
         private MCvScalar scalar;
 
-        public Hsv(double hue, double satuation, double value)
-        {
-            scalar = new MCvScalar(hue, satuation, value);
-        }
-
-        public double Hue { get { return scalar.V0; } set { scalar.V0 = value; } }
-
-        public double Satuation { get { return scalar.V1; } set { scalar.V1 = value; } }
-
         public double Value { get { return scalar.V2; } set { scalar.V2 = value; } }
 
         public MCvScalar MCvScalar { get { return scalar; } set { scalar = value; } }
-
-        public int Dimension { get { return 3; } }
     }
 
     /// <summary>A value range [Min, Max) of a histogram.</summary>
@@ -194,13 +162,9 @@ namespace Emgu.CV.Structure
         public float Distance;
     }
 
-    /// <summary>The header of an image: where its pixels are and how they are laid out.</summary>
+    /// <summary>The header of an image: where its pixels are.</summary>
     public struct MIplImage
     {
         public IntPtr ImageData;
-        public int Width;
-        public int Height;
-        public int NChannels;
-        public int WidthStep;
     }
 }

@@ -5,10 +5,8 @@
 // Parameter.Load reads the simulated camera's settings from init.ini when that file exists
 // (Width, Height, ColorMode=<uEye.Defines.ColorMode name>); Parameter.Save writes them there.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using uEye.Defines;
@@ -22,9 +20,7 @@ namespace uEye
         {
             CameraID = 1,
             DeviceID = 1,
-            SerialNumber = "4102857301",
-            Model = "UI-SIM-M (stand-in)",
-            InUse = false
+            SerialNumber = "4102857301"
         };
 
         internal readonly object sync = new object();
@@ -266,8 +262,6 @@ namespace uEye
             {
                 File.WriteAllLines(filePath, new[]
                 {
-                    "[Sensor]",
-                    "Sensor=" + Camera.SimulatedCamera.Model,
                     "[Image size]",
                     "Width=" + camera.width,
                     "Height=" + camera.height,
@@ -289,24 +283,17 @@ namespace uEye
 
         internal CameraIO(Camera camera)
         {
-            Led = new CameraLed(camera);
+            Led = new CameraLed();
         }
     }
 
     public class CameraLed
     {
-        private readonly Camera camera;
-
-        internal CameraLed(Camera camera)
-        {
-            this.camera = camera;
-        }
-
-        public Defines.IO.LedState State { get; private set; } = Defines.IO.LedState.Off;
-
+        /// <summary>
+        /// The simulated camera has no LED: the call succeeds and changes nothing.
+        /// </summary>
         public Status Set(Defines.IO.LedState state)
         {
-            State = state;
             return Status.Success;
         }
     }
@@ -357,6 +344,10 @@ namespace uEye
         }
     }
 
+    /// <summary>
+    /// The image memory: one buffer (the product allocates one), written by the frame timer
+    /// while it is in the sequence and not locked.
+    /// </summary>
     public class CameraMemory
     {
         private class Buffer
@@ -369,11 +360,10 @@ namespace uEye
             public bool Locked;
         }
 
+        private const int BufferId = 1;
         private readonly Camera camera;
-        private readonly Dictionary<int, Buffer> buffers = new Dictionary<int, Buffer>();
-        private int nextId = 1;
+        private Buffer buffer;
         private int lastId = 0;
-        private int sequenceIndex = 0;
 
         public CameraSequence Sequence { get; }
 
@@ -383,19 +373,23 @@ namespace uEye
             Sequence = new CameraSequence();
         }
 
-        internal bool HasSequence => Sequence.Ids.Count > 0;
+        internal bool HasSequence => buffer != null && Sequence.MemId == BufferId;
+
+        /// <summary>The buffer of memId; null for any other number.</summary>
+        private Buffer Find(int memId) => memId == BufferId ? buffer : null;
 
         /// <summary>
-        /// Allocates image memory of the current size and pixel format; lines are padded to a
-        /// multiple of 4 bytes.
+        /// Allocates the image memory in the current size and pixel format, in place of any
+        /// earlier one; lines are padded to a multiple of 4 bytes.
         /// </summary>
         public Status Allocate(out int memId, bool setAsActive)
         {
             lock (camera.sync)
             {
+                FreeAll();
                 int bits = Camera.BitsPerPixel(camera.colorMode);
                 int pitch = ((camera.width * bits / 8) + 3) / 4 * 4;
-                var buffer = new Buffer
+                buffer = new Buffer
                 {
                     Width = camera.width,
                     Height = camera.height,
@@ -403,8 +397,7 @@ namespace uEye
                     Pitch = pitch,
                     Pointer = Marshal.AllocHGlobal(pitch * camera.height)
                 };
-                memId = nextId++;
-                buffers.Add(memId, buffer);
+                memId = BufferId;
                 return Status.Success;
             }
         }
@@ -417,26 +410,24 @@ namespace uEye
 
         public Status Lock(int memId)
         {
-            lock (camera.sync)
-            {
-                if (!buffers.TryGetValue(memId, out Buffer buffer))
-                {
-                    return Status.InvalidParameter;
-                }
-                buffer.Locked = true;
-                return Status.Success;
-            }
+            return SetLocked(memId, true);
         }
 
         public Status Unlock(int memId)
         {
+            return SetLocked(memId, false);
+        }
+
+        private Status SetLocked(int memId, bool locked)
+        {
             lock (camera.sync)
             {
-                if (!buffers.TryGetValue(memId, out Buffer buffer))
+                Buffer found = Find(memId);
+                if (found == null)
                 {
                     return Status.InvalidParameter;
                 }
-                buffer.Locked = false;
+                found.Locked = locked;
                 return Status.Success;
             }
         }
@@ -445,7 +436,7 @@ namespace uEye
         {
             lock (camera.sync)
             {
-                pointer = buffers.TryGetValue(memId, out Buffer buffer) ? buffer.Pointer : IntPtr.Zero;
+                pointer = Find(memId)?.Pointer ?? IntPtr.Zero;
                 return pointer != IntPtr.Zero ? Status.Success : Status.InvalidParameter;
             }
         }
@@ -455,14 +446,15 @@ namespace uEye
             lock (camera.sync)
             {
                 width = height = bits = pitch = 0;
-                if (!buffers.TryGetValue(memId, out Buffer buffer))
+                Buffer found = Find(memId);
+                if (found == null)
                 {
                     return Status.InvalidParameter;
                 }
-                width = buffer.Width;
-                height = buffer.Height;
-                bits = buffer.Bits;
-                pitch = buffer.Pitch;
+                width = found.Width;
+                height = found.Height;
+                bits = found.Bits;
+                pitch = found.Pitch;
                 return Status.Success;
             }
         }
@@ -471,50 +463,42 @@ namespace uEye
         {
             lock (camera.sync)
             {
-                foreach (var buffer in buffers.Values)
+                if (buffer != null)
                 {
                     Marshal.FreeHGlobal(buffer.Pointer);
                 }
-                buffers.Clear();
-                Sequence.Ids.Clear();
+                buffer = null;
+                Sequence.MemId = 0;
                 lastId = 0;
             }
         }
 
         /// <summary>
-        /// Writes the next frame into the next unlocked buffer of the sequence; false when every
-        /// buffer is locked.
+        /// Writes the next frame into the buffer; false when it is not in the sequence or is
+        /// locked.
         /// </summary>
         internal bool WriteFrame(int frameNumber)
         {
             lock (camera.sync)
             {
-                var ids = Sequence.Ids.Where(buffers.ContainsKey).ToList();
-                for (int i = 0; i < ids.Count; i++)
+                if (!HasSequence || buffer.Locked)
                 {
-                    int id = ids[(sequenceIndex + i) % ids.Count];
-                    var buffer = buffers[id];
-                    if (buffer.Locked)
-                    {
-                        continue;
-                    }
-                    TestPattern.Write(buffer.Pointer, buffer.Width, buffer.Height, buffer.Pitch, camera.colorMode, camera.ropEffect, frameNumber);
-                    sequenceIndex = (sequenceIndex + i + 1) % ids.Count;
-                    lastId = id;
-                    return true;
+                    return false;
                 }
-                return false;
+                TestPattern.Write(buffer.Pointer, buffer.Width, buffer.Height, buffer.Pitch, camera.colorMode, camera.ropEffect, frameNumber);
+                lastId = BufferId;
+                return true;
             }
         }
     }
 
     public class CameraSequence
     {
-        internal List<int> Ids { get; } = new List<int>();
+        internal int MemId { get; set; }
 
         public Status Add(int memId)
         {
-            Ids.Add(memId);
+            MemId = memId;
             return Status.Success;
         }
     }

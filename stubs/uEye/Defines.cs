@@ -13,7 +13,6 @@ namespace uEye.Defines
         NoSuccess = -1,
         InvalidCameraHandle = 1,
         InvalidParameter = 125,
-        NotSupported = 155,
         CameraNotFound = 3
     }
 
@@ -77,7 +76,6 @@ namespace uEye.Defines
         public enum LedState
         {
             Off,
-            On,
             LowToHighFlash
         }
     }

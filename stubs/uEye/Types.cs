@@ -12,10 +12,6 @@ namespace uEye.Types
         public int DeviceID { get; set; }
 
         public string SerialNumber { get; set; }
-
-        public string Model { get; set; }
-
-        public bool InUse { get; set; }
     }
 }
 

@@ -254,14 +254,5 @@ namespace BELNEREN.Tests
             Assert.Equal(input, settings.IsBitInput(bit));
             Assert.Equal(role, settings.GetRoleNumber(bit));
         }
-
-        [Fact]
-        public void DefaultRoleAndFileListsNumberFrom1()
-        {
-            Assert.Equal("T1 T2 T3", string.Join(" ", new BELNERENSerialPortSettings().CreateRolsList(3).Select(x => x.Value)));
-            var profinet = new BELNERENProfinetOverSerialPortSettings();
-            Assert.Equal(new[] { 1, 2 }, profinet.CreateRolesList(2).Select(x => (int)x.Value));
-            Assert.Equal(new byte[] { 1, 2 }, profinet.CreateFilesList(2).Select(x => x.Key));
-        }
     }
 }

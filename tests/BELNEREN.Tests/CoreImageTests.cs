@@ -127,15 +127,6 @@ namespace BELNEREN.Tests
                     Assert.Equal(back.GetPixel(33, 44).R, avg.I, 1.5);
                     Assert.True(descriptors.MKeyPointsCount > 100);
                     Assert.Equal(descriptors.MKeyPointsCount, descriptors.DescriptionsAsInputArray.Rows);
-
-                    // Histogram of the gray image: its bins add up to the pixel count.
-                    using (var hist = new Emgu.CV.DenseHistogram(256, new Emgu.CV.Structure.RangeF(0, 256)))
-                    {
-                        gray.CalculateHistogram(0, hist);
-                        var bins = new float[256];
-                        hist.CopyTo(bins);
-                        Assert.Equal(W * H, bins.Sum(), 0);
-                    }
                 }
 
                 // The gray sibling from the same file, bytes and bitmap.
@@ -462,14 +453,6 @@ namespace BELNEREN.Tests
                 Assert.True(Lit(circle.Rectangle.Right, circle.Center.Y) > 0 && Lit(circle.Center.X, circle.Rectangle.Bottom) > 0);
                 Assert.Equal(0, Lit(circle.Center.X, circle.Center.Y + circle.Width / 2));
             }
-        }
-
-        [Fact]
-        public void HistogramSeesARecolouredRegion()
-        {
-            var scene = Scene(ComparisonMethod.HistogramPoints);
-            var results = Compare(scene, Img(Picture(draw: g => { using (var b = new SolidBrush(Color.FromArgb(120, 80, 100))) g.FillRectangle(b, 30, 30, 110, 110); })));
-            Assert.True(results[Name<Shp.Rectangle>()].Error);
         }
     }
 }

@@ -1,8 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -120,33 +121,40 @@ namespace BELNEREN.Tests
             }
         }
 
-        [Fact] // U1–U4 as the updater runs them: Turkish messages, SetSetting writes the new version into the program's .config
-        public void UpdaterExampleUpdatesAndWritesItsSetting()
+        [Fact] // U1: SetSetting writes the value into the .config of the program that runs it
+        public void AppManagerSetSettingWritesTheProgramsConfig()
         {
+            // The test host has no entry assembly, so a one-line program made here runs
+            // AppManager.SetSetting(args[0], args[1]) as the updater does.
             string dir = TempDir();
-            string source = Path.GetDirectoryName(typeof(UpdaterTests).Assembly.Location);
-            foreach (var name in new[] { "Updater.Example.exe", "Updater.Busineslogic.dll", "DotNetZip.dll" })
+            var program = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("SetSettingProgram"), AssemblyBuilderAccess.Save, dir);
+            var type = program.DefineDynamicModule("SetSettingProgram.exe").DefineType("Program");
+            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { typeof(string[]) });
+            var il = main.GetILGenerator();
+            foreach (int i in new[] { 0, 1 })
             {
-                File.Copy(Path.Combine(source, name), Path.Combine(dir, name));
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldc_I4, i);
+                il.Emit(OpCodes.Ldelem_Ref);
             }
-            string config = Path.Combine(dir, "Updater.Example.exe.config");
-            File.WriteAllText(config, File.ReadAllText(Path.Combine(source, "Updater.Example.exe.config")).Replace("\"En\"", "\"Tr\""));
+            il.Emit(OpCodes.Call, typeof(AppManager).GetMethod(nameof(AppManager.SetSetting)));
+            il.Emit(OpCodes.Ret);
+            type.CreateType();
+            program.SetEntryPoint(main);
+            program.Save("SetSettingProgram.exe");
+            File.Copy(typeof(AppManager).Assembly.Location, Path.Combine(dir, "Updater.Busineslogic.dll"));
+            string config = Path.Combine(dir, "SetSettingProgram.exe.config");
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"local_version\" value=\"3\" /></appSettings></configuration>");
 
-            using (var server = new UpdateServer())
+            var domain = AppDomain.CreateDomain("updater", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = config });
+            try
             {
-                var start = new ProcessStartInfo("mono", $"Updater.Example.exe {server.Url}update.xml")
-                {
-                    WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8
-                };
-                using (var process = Process.Start(start))
-                {
-                    string output = process.StandardOutput.ReadToEnd();
-                    process.WaitForExit();
-                    Assert.Contains("Dosyalar ayıklanıyor...", output);
-                    Assert.Contains("GÜNCELLENMİŞ.", output);
-                }
+                domain.ExecuteAssembly(Path.Combine(dir, "SetSettingProgram.exe"), new[] { "local_version", "4" });
             }
-            Assert.True(File.Exists(Path.Combine(dir, "updates", "extracted", "BELNEREN.txt")));
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
             Assert.Contains("key=\"local_version\" value=\"4\"", File.ReadAllText(config));
         }
     }

@@ -4,7 +4,7 @@ namespace BELNEREN.Core.Helpers
 {
     /// <summary>
     /// Conversions of loosely typed values (WMI properties, nullable flags) that give a plain
-    /// default instead of throwing when the value is null, DBNull or of another form.
+    /// default when the value is missing.
     /// </summary>
     public static class DataFormat
     {
@@ -18,35 +18,15 @@ namespace BELNEREN.Core.Helpers
                 return "";
             }
 
-            return value.ToString().Trim();
+            return value.ToString();
         }
 
         /// <summary>
-        /// Null, DBNull and text that is not a boolean give false; numbers are true when not zero.
+        /// True only for a boolean true; null (or any other value) gives false.
         /// </summary>
         public static bool GetBoolean(object value)
         {
-            if (value == null || value == DBNull.Value)
-            {
-                return false;
-            }
-
-            if (value is bool b)
-            {
-                return b;
-            }
-
-            if (bool.TryParse(value.ToString(), out bool result))
-            {
-                return result;
-            }
-
-            if (double.TryParse(value.ToString(), out double number))
-            {
-                return number != 0;
-            }
-
-            return false;
+            return value is bool b && b;
         }
     }
 }

@@ -23,10 +23,6 @@ namespace BELNEREN.Core.Models
 
         public override int GetHashCode() => (Row * 397) ^ Column;
 
-        public static bool operator ==(Cell a, Cell b) => ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b));
-
-        public static bool operator !=(Cell a, Cell b) => !(a == b);
-
         public override string ToString() => $"{Row},{Column}";
     }
 }

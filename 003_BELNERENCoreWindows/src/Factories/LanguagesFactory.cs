@@ -1,7 +1,6 @@
 using BELNEREN.Core.Windows.Enums;
 using BELNEREN.Core.Windows.Helpers;
 using BELNEREN.Core.Windows.Models;
-using BELNEREN.Core.Models;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using BELNEREN.Core.Windows.Extensions;
 using BELNEREN.Core.Windows.Factories;
 using BELNEREN.Core.Windows.Models;
-using BELNEREN.Core.Models;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;

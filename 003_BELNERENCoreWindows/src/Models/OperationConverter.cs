@@ -1,6 +1,5 @@
 using BELNEREN.Core.Windows.Enums;
 using BELNEREN.Core.Windows.Interfaces;
-using BELNEREN.Core.Models.Comparison;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -13,11 +13,6 @@ namespace BELNEREN.Core.Models.CameraCapture
         /// </summary>
         private void CopyDataToImage(IntPtr buffer, int width, int height, int bits, int pitch, ColorMode colorMode)
         {
-            if (image == null || buffer == IntPtr.Zero)
-            {
-                return;
-            }
-
             var bytes = UEyeImageConverter.ToBgrBytes(buffer, width, height, bits, pitch, colorMode);
             image.CopyFrom(width, height, image.PixelMaxValue, bytes);
         }
