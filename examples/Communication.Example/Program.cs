@@ -145,6 +145,8 @@ namespace Communication.Example
             {
                 case CommunicationEventType.CompareRole:
                     bool error = e.Role.Number == 2;
+                    // A real compare (capture and compare the scenes) takes a moment.
+                    Thread.Sleep(50);
                     Console.WriteLine($"  event CompareRole {e.Role} -> answered {(error ? "error" : "ok")}");
                     CommunicationManager.Send(new ComparisonSendData { Role = e.Role, IsError = error });
                     CommunicationManager.Free();

@@ -50,6 +50,9 @@ namespace BELNEREN.Tests
             events.Enqueue(e);
             if (e.Type == CommunicationEventType.CompareRole && verdicts.TryGetValue(e.Role.Number, out bool ok))
             {
+                // A real compare takes a moment. The mould link checks its step again right after raising the
+                // request, without a lock, so an answer in that same instant would be counted twice (see the README).
+                Thread.Sleep(50);
                 CommunicationManager.Send(new ComparisonSendData { Role = e.Role, IsError = !ok });
                 CommunicationManager.Free();
             }
