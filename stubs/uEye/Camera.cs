@@ -49,7 +49,7 @@ namespace uEye
             Parameter = new CameraParameter(this);
             Memory = new CameraMemory(this);
             Acquisition = new CameraAcquisition(this);
-            IO = new CameraIO(this);
+            IO = new CameraIO();
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace uEye
     {
         public CameraLed Led { get; }
 
-        internal CameraIO(Camera camera)
+        internal CameraIO()
         {
             Led = new CameraLed();
         }
