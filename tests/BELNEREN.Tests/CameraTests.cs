@@ -201,6 +201,11 @@ namespace BELNEREN.Tests
                     {
                         Assert.True(photo.Width > frame.Width);
                     }
+                    // The transfer thread clears IsBusy after the callback; disposing before that ends the test host.
+                    for (int i = 0; i < 50 && camera.IsBusy; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
                 }
             }
             finally
