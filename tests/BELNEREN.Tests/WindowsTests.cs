@@ -257,6 +257,29 @@ namespace BELNEREN.Tests
             });
         }
 
+        [Fact]
+        public void W4_DisposeContentOnlyDisposesEveryChildButNotTheContainer()
+        {
+            OnUiThread(() =>
+            {
+                using (var panel = new Panel())
+                {
+                    var children = new Control[] { new Button(), new Label(), new TextBox(), new Panel() };
+                    panel.Controls.AddRange(children);
+                    panel.DisposeContentOnly();
+                    Assert.All(children, c => Assert.True(c.IsDisposed));
+                    Assert.False(panel.IsDisposed);
+                }
+            });
+        }
+
+        [Fact]
+        public void XMLFileFindsAKeyPastCommentsAndText()
+        {
+            var file = new BELNEREN.Core.Windows.Models.XMLFile(fileContent: "<configuration><!-- paths --><appSettings>text<add key=\"tr\" value=\" 2 \"/></appSettings></configuration>");
+            Assert.Equal("2", file.GetValue("TR"));
+        }
+
         [Theory]
         [InlineData(2, "Sanal kamera EN", RightToLeft.No)]
         [InlineData(3, "Sanal kamera AR", RightToLeft.Yes)]

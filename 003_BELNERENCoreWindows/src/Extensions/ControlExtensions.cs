@@ -1,5 +1,6 @@
 using BELNEREN.Core.Extensions;
 using System;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BELNEREN.Core.Windows.Extensions
@@ -101,7 +102,7 @@ namespace BELNEREN.Core.Windows.Extensions
         public static void DisposeContentOnly(this Control control)
         {
             // Disposes all descendants but leaves the control itself usable.
-            foreach (Control c in control.Controls)
+            foreach (Control c in control.Controls.Cast<Control>().ToList())
                 c.DisposeAll();
         }
     }

@@ -56,7 +56,7 @@ namespace BELNEREN.Core.Windows.Models
             if (node == null)
                 return string.Empty;
 
-            var val = node.Attributes["key"]?.Value?.Trim()?.ToLower();
+            var val = node.Attributes?["key"]?.Value?.Trim()?.ToLower();
             // A matching node without a value attribute throws here rather than being skipped.
             if (val == keyName.Trim().ToLower())
                 return node.Attributes["value"].Value.Trim();
