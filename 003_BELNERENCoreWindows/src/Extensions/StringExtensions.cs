@@ -330,7 +330,7 @@ namespace BELNEREN.Core.Windows.Extensions
                         {
                             var rows = Regex.Split(reader.ReadLine(), ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                             var row = retVal.NewRow();
-                            for (var i = 0; i < headers.Length; i++)
+                            for (var i = 0; i < headers.Length && i < rows.Length; i++)
                             {
                                 row[i] = rows[i].Trim();
                             }
@@ -367,7 +367,7 @@ namespace BELNEREN.Core.Windows.Extensions
                         {
                             var rows = Regex.Split(reader.ReadLine(), ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                             tableBuilder.Append("<tr>");
-                            for (var i = 0; i < headers.Length; i++)
+                            for (var i = 0; i < headers.Length && i < rows.Length; i++)
                             {
                                 tableBuilder.Append("<td>");
                                 tableBuilder.Append(rows[i].Trim());

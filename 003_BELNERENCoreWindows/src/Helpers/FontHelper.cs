@@ -10,16 +10,15 @@ namespace BELNEREN.Core.Windows.Helpers
     {
         public static Font GetFont(float size = 8.25f, FontStyle style = FontStyle.Regular)
         {
-            // Example: Factor 1.5 and size 8 give a 12 point font. Builds a throwaway DefaultFont
-            // only to read its family.
-            return new Font(DefaultFont.FontFamily, Factor * size, style);
+            // Example: Factor 1.5 and size 8 give a 12 point font.
+            return new Font(FontName, Factor * size, style);
         }
 
         public static Font DefaultFont => new Font(FontName, Factor * 8f);
 
-        public static Font FormHeaderFont => new Font(DefaultFont.FontFamily, Factor * 12);
+        public static Font FormHeaderFont => new Font(FontName, Factor * 12);
 
-        public static Font DialogHeaderFont => new Font(DefaultFont.FontFamily, Factor * 9);
+        public static Font DialogHeaderFont => new Font(FontName, Factor * 9);
 
         /// <summary>
         /// Set Factor and FontName before creating forms; fonts already handed out keep their old
