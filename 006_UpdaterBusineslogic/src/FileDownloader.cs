@@ -8,9 +8,9 @@ namespace Updater.Busineslogic
     {
         public static async Task DownloadFile(string url, string filePath)
         {
-            if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+            if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(filePath))))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
             }
             using (var wc = new WebClient())
             {

@@ -121,6 +121,21 @@ namespace BELNEREN.Tests
             }
         }
 
+        [Fact] // U4: an entry with a rooted name is refused, not written outside the target folder
+        public void ZipFileExtractorKeepsEntriesInsideTheTarget()
+        {
+            string dir = TempDir();
+            string zip = Path.Combine(dir, "package.zip");
+            string outside = Path.Combine(dir, "outside.txt");
+            using (var archive = new System.IO.Compression.ZipArchive(File.Create(zip), System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(archive.CreateEntry("/" + outside).Open()))
+            {
+                writer.Write("x");
+            }
+            Assert.Throws<IOException>(() => ZipFileExtractor.Extract(zip, Path.Combine(dir, "extracted")));
+            Assert.False(File.Exists(outside));
+        }
+
         [Fact] // U1: SetSetting writes the value into the .config of the program that runs it
         public void AppManagerSetSettingWritesTheProgramsConfig()
         {
