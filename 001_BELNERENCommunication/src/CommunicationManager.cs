@@ -43,10 +43,23 @@ namespace BELNEREN.Communication
 				// Status-only events pass setBusy false so they do not block incoming triggers.
 				IsBusy = true;
 			}
-			await Task.Run(() =>
+			try
 			{
-				CommunicationHandler?.Invoke(null, e);
-			});
+				await Task.Run(() =>
+				{
+					CommunicationHandler?.Invoke(null, e);
+				});
+			}
+			catch (Exception ex)
+			{
+				// A subscriber that throws leaves no one to call Free, so the trigger's busy is
+				// released here.
+				ex.LogException();
+				if (setBusy)
+				{
+					Free();
+				}
+			}
 		}
 		public static bool IsBusy
 		{

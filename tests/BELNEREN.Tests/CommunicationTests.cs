@@ -145,6 +145,21 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
+        public void M3StopAndStartWhileTheMouldCheckWaitsStartsTheCycleAgain()
+        {
+            Store(new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO });
+            Pins(0b0101);
+            Assert.True(CommunicationManager.Start());
+            Pins(0b0001);                            // mould opens
+            Pins(0b0010);                            // ejectors backward: mould check, not answered
+            WaitFor(() => ComparedRoles().Length == 1);
+            CommunicationManager.Stop();
+            Assert.True(CommunicationManager.Start());
+            WaitFor(() => ComparedRoles().Length == 2);
+            Assert.Equal(new[] { 1, 1 }, ComparedRoles());   // mould still open, ejectors backward: asked again
+        }
+
+        [Fact]
         public void M3StandbyFreezesTheCycleAndMaintenanceLightsTheIRLed()
         {
             Store(new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO });
@@ -203,6 +218,27 @@ namespace BELNEREN.Tests
             WaitFor(() => (Outputs() & 0b0100_0000) != 0);
             Assert.Empty(ComparedRoles());
             Assert.Equal(0b0100_0000, Outputs());
+        }
+
+        [Fact]
+        public void M4ASubscriberThatThrowsLeavesTheLinkFree()
+        {
+            Store(CompareSettings());
+            EventHandler<CommunicationEventArgs> fails = (s, e) => throw new InvalidOperationException("subscriber failed");
+            CommunicationManager.CommunicationHandler += fails;
+            try
+            {
+                Pins(0b0111);
+                Assert.True(CommunicationManager.Start());
+                Pins(0b0110);                        // role 1, not answered; the second subscriber throws
+                WaitFor(() => ComparedRoles().Length == 1 && !CommunicationManager.IsBusy);
+                Assert.False(CommunicationManager.IsBusy);
+                Assert.Equal(0, Outputs());          // Busy released
+            }
+            finally
+            {
+                CommunicationManager.CommunicationHandler -= fails;
+            }
         }
 
         [Fact]

@@ -62,6 +62,8 @@ namespace BELNEREN.Communication.Helpers
                 SetReady();
             } catch (Exception ex) {
                 DebugLogHelper.LogException(ex);
+                gpio?.Dispose();
+                gpio = null;
                 return false;
             }
 

@@ -117,13 +117,15 @@ namespace BELNEREN.Communication.Helpers
         #endregion
         #region Start/Stop
         /// <summary>
-        /// Counters are reset and the port is reconfigured on every start. Returns false if the
-        /// port did not open. Handlers are still attached then, so Stop is needed to detach them.
+        /// Counters and the cycle step are reset and the port is reconfigured on every start.
+        /// Returns false if the port did not open. Handlers are still attached then, so Stop is
+        /// needed to detach them.
         /// </summary>
         public static bool Start()
         {
 			RejectCount = 0;
 			PassCount = 0;
+			MoldStep = 0;
 
 			// Standby is the only state restored from settings. Maintenance mode always starts
 			// off.
