@@ -65,6 +65,7 @@ namespace BELNEREN.Tests
             Assert.Null(trainer.Train(new List<TrainingData>(), new TrainingParameters()).FilePath);
             var missing = new TrainingModel { FilePath = Path.Combine(Config.TrainingDataDirectory, "missing.txt") };
             Assert.Equal(0.5f, predictor.Predict(new float[6], missing).Result);
+            Assert.Equal(0.5f, predictor.Predict(new float[6], trainer.Train(null, new TrainingParameters())).Result);
         }
     }
 }

@@ -30,8 +30,8 @@ namespace BELNEREN.DeepLearning.Helpers
             using (var svm = new SVM())
             {
                 FileStorage storage = null;
-                // A null FilePath makes this lookup throw outside the try block.
-                if (CachedData.LoadedStorages.ContainsKey(trainingModel.FilePath))
+                // A null FilePath (a failed or empty training) loads no storage.
+                if (trainingModel.FilePath != null && CachedData.LoadedStorages.ContainsKey(trainingModel.FilePath))
                 {
                     storage = CachedData.LoadedStorages[trainingModel.FilePath];
                 }
