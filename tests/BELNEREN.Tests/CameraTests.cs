@@ -248,5 +248,33 @@ namespace BELNEREN.Tests
                 Assert.InRange(Left(frame), 30, 50);
             }
         }
+
+        [Fact]
+        public void StopWhileAFrameIsWrittenKeepsTheFrame()
+        {
+            string recorded = Path.Combine(Dir, "stopped.avi");
+            File.Delete(recorded);
+            using (IImage frame = new BELNEREN.Core.Models.Image.CImage(1920, 1080, 255))
+            {
+                frame.SetZero();
+                VideoRecordHelper.Start(recorded, frame.Size);
+                for (int i = 0; i < 50 && !File.Exists(recorded); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Thread.Sleep(100);
+                // Stop comes while the large frame is still being written.
+                VideoRecordHelper.TryAddFrame(frame);
+                Thread.Sleep(20);
+                VideoRecordHelper.Stop();
+                Thread.Sleep(1000);
+            }
+
+            using (var back = new CameraCapture(CameraType.Virtual, 0, null, null, recorded))
+            using (var controller = new VirtualCameraCaptureController(back))
+            {
+                Assert.Equal(1, controller.TotalFrames);
+            }
+        }
     }
 }

@@ -12,6 +12,7 @@ namespace BELNEREN.Core.Helpers
     {
         public static bool IsRecord { get; private set; }
         private static VideoWriter writer;
+        private static readonly object lockObject = new object();
         /// <summary>
         /// Any running recording is stopped first. IsRecord is set before the writer exists, and
         /// frames that arrive in between are skipped by the null writer check.
@@ -26,8 +27,13 @@ namespace BELNEREN.Core.Helpers
                 await Task.Run(() =>
                 {
                     // Codec MJPG (code -1 asks for a codec in a Windows dialog and opens no writer
-                    // elsewhere), 10 frames per second, colour frames of the given size.
-                    writer = new VideoWriter(filePath, VideoWriter.Fourcc('M', 'J', 'P', 'G'), 10, size, true);
+                    // elsewhere), 10 frames per second, colour frames of the given size. A writer the
+                    // stopped recording's worker has not closed yet is closed here.
+                    lock (lockObject)
+                    {
+                        writer?.Dispose();
+                        writer = new VideoWriter(filePath, VideoWriter.Fourcc('M', 'J', 'P', 'G'), 10, size, true);
+                    }
                 });
             }
             catch (Exception exc)
@@ -43,10 +49,14 @@ namespace BELNEREN.Core.Helpers
             IsRecord = false;
             await Task.Run(() =>
             {
-                if (writer != null)
+                // Waits for a frame being written; leaves the writer of a recording started since.
+                lock (lockObject)
                 {
-                    writer.Dispose();
-                    writer = null;
+                    if (!IsRecord && writer != null)
+                    {
+                        writer.Dispose();
+                        writer = null;
+                    }
                 }
             });
         }
@@ -66,7 +76,11 @@ namespace BELNEREN.Core.Helpers
                         writing = true;
                         await Task.Run(() =>
                         {
-                            image.WriteToVideo(writer);
+                            lock (lockObject)
+                            {
+                                if (writer != null)
+                                    image.WriteToVideo(writer);
+                            }
                         });
                         writing = false;
                     }
