@@ -276,5 +276,15 @@ namespace BELNEREN.Tests
                 Assert.Equal(1, controller.TotalFrames);
             }
         }
+
+        [Fact]
+        public void UEyeCaptureBeforeTheFirstFrameGivesFalse()
+        {
+            // The stand-in's first frame is copied some milliseconds after Init returns.
+            using (var camera = new CameraCapture(CameraType.UEye, 0, null, null, null))
+            {
+                Assert.False(camera.Capture(Path.Combine(Dir, "ueye.png"), null));
+            }
+        }
     }
 }

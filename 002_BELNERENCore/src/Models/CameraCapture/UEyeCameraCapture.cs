@@ -338,6 +338,7 @@ namespace BELNEREN.Core.Models.CameraCapture
             if (result != Status.Success)
             {
                 System.Windows.Forms.MessageBox.Show("Load parameters failed" + result.ToString());
+                capture.Exit();
                 capture = null;
                 return false;
             }
@@ -350,6 +351,7 @@ namespace BELNEREN.Core.Models.CameraCapture
             {
                 System.Windows.Forms.MessageBox.Show("Set PixelFormat to Mono8 failed" +
                                                      result.ToString());
+                capture.Exit();
                 capture = null;
                 return false;
             }
@@ -363,8 +365,9 @@ namespace BELNEREN.Core.Models.CameraCapture
                 if (result != Status.Success)
                 {
                     System.Windows.Forms.MessageBox.Show("Allocate Memory failed " + result.ToString());
-                    // On failure the camera is dropped without calling Exit, so the device handle
-                    // is not released here.
+                    // On failure the camera is closed with Exit before it is dropped, which releases
+                    // the device handle and the buffers allocated so far.
+                    capture.Exit();
                     capture = null;
                     return false;
                 }
@@ -375,6 +378,7 @@ namespace BELNEREN.Core.Models.CameraCapture
             if (result != Status.Success)
             {
                 System.Windows.Forms.MessageBox.Show("Start Live Video failed " + result.ToString());
+                capture.Exit();
                 capture = null;
                 return false;
             }
@@ -507,9 +511,10 @@ namespace BELNEREN.Core.Models.CameraCapture
                 // finishCapture on the calling thread before returning.
                 using (IImage input = Image)
                 {
-                    // With no frame yet, img is null and Save throws; the exception reaches the
-                    // caller.
-                    using (System.Drawing.Image img = input?.SystemImage)
+                    // With no frame yet there is nothing to save, and false is returned.
+                    if (input == null)
+                        return false;
+                    using (System.Drawing.Image img = input.SystemImage)
                     {
                         img.Save(filePath);
                     }
