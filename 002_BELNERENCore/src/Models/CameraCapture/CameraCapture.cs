@@ -141,11 +141,23 @@ namespace BELNEREN.Core.Models.CameraCapture
             }
         }
 
-        public int CameraIndex { get; set; }
+        public int CameraIndex
+        {
+            get => icc?.CameraIndex ?? 0;
+            set { if (icc != null) icc.CameraIndex = value; }
+        }
 
-        public string CameraSerialNumber { get; set; }
+        public string CameraSerialNumber
+        {
+            get => icc?.CameraSerialNumber;
+            set { if (icc != null) icc.CameraSerialNumber = value; }
+        }
 
-        public string CameraModel { get; set; }
+        public string CameraModel
+        {
+            get => icc?.CameraModel;
+            set { if (icc != null) icc.CameraModel = value; }
+        }
 
         /// <summary>
         /// Ownership of the returned image depends on the back end: uEye returns a clone, while the

@@ -116,7 +116,7 @@ namespace BELNEREN.Core.Models.CameraCapture
             }
         }
         /// <summary>
-        /// Same mapping as in the video capture: 16-bit and deeper depths scale by 65025, and
+        /// Same mapping as in the video capture: 16-bit and deeper depths scale by 65535, and
         /// others by 255.
         /// </summary>
         private double calcMaxPixelValue(DepthType depth)
@@ -133,7 +133,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 case DepthType.Cv32S:
                 case DepthType.Cv32F:
                 case DepthType.Cv64F:
-                    return 255 * 255;
+                    return 65535;
                 default:
                     return 255;
             }

@@ -197,7 +197,7 @@ namespace BELNEREN.Core.Models.CameraCapture
         }
 
         /// <summary>
-        /// Depths of 16 bits or more all map to 255*255 = 65025, and everything else maps to 255.
+        /// Depths of 16 bits or more all map to 65535, and everything else maps to 255.
         /// </summary>
         private double calcMaxPixelValue(DepthType depth)
         {
@@ -213,7 +213,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 case DepthType.Cv32S:
                 case DepthType.Cv32F:
                 case DepthType.Cv64F:
-                    return 255 * 255;
+                    return 65535;
                 default:
                     return 255;
             }
@@ -406,8 +406,11 @@ namespace BELNEREN.Core.Models.CameraCapture
         {
             try
             {
-                if (capture != null && capture.IsOpened)
-                    capture.SetCaptureProperty(CapProp.PosFrames, idx);
+                lock (lockObject)
+                {
+                    if (capture != null && capture.IsOpened)
+                        capture.SetCaptureProperty(CapProp.PosFrames, idx);
+                }
             }
             catch
             {
@@ -418,8 +421,11 @@ namespace BELNEREN.Core.Models.CameraCapture
         {
             try
             {
-                if (capture != null && capture.IsOpened)
-                    return (int)capture.GetCaptureProperty(CapProp.PosFrames);
+                lock (lockObject)
+                {
+                    if (capture != null && capture.IsOpened)
+                        return (int)capture.GetCaptureProperty(CapProp.PosFrames);
+                }
             }
             catch
             {
