@@ -120,11 +120,6 @@ namespace Camera.Example
                     canon.Capture(Path.Combine(output, "still.jpg"), path => { still = path; done.Set(); });
                     done.WaitOne(5000);
                     Console.WriteLine($"  still: {still} ({(still != null && File.Exists(still) ? new FileInfo(still).Length : 0)} bytes)");
-                    // The transfer thread clears IsBusy after the callback; disposing before that ends the process.
-                    for (int i = 0; i < 50 && canon.IsBusy; i++)
-                    {
-                        Thread.Sleep(100);
-                    }
                 }
             }
             CanonDevicesManager.Stop();

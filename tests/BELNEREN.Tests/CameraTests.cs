@@ -201,10 +201,61 @@ namespace BELNEREN.Tests
                     {
                         Assert.True(photo.Width > frame.Width);
                     }
-                    // The transfer thread clears IsBusy after the callback; disposing before that ends the test host.
-                    for (int i = 0; i < 50 && camera.IsBusy; i++)
+                }
+            }
+            finally
+            {
+                CanonDevicesManager.Stop();
+            }
+        }
+
+        [Fact]
+        public void CanonCameraKeepsItsLiveImageAndMayBeDisposedInTheStillsCallback()
+        {
+            CanonDevicesManager.Start();
+            try
+            {
+                var device = Assert.Single(CanonDevicesManager.GetCameras());
+                var camera = new CameraCapture(CameraType.Canon, 0, device.DeviceName, device.SerialNumber, null);
+                var frame = WaitForFrame(camera);
+                using (var small = camera.SmallImage)
+                {
+                    Assert.Equal(frame.Width / 4, small.Width);
+                }
+                Assert.False(frame.IsEmpty);
+
+                // The transfer thread ends the shot after the callback, on the disposed camera; live view goes on.
+                var done = new ManualResetEventSlim();
+                Directory.CreateDirectory(Dir);
+                Assert.True(camera.Capture(Path.Combine(Dir, "disposed.jpg"), path => { camera.Dispose(); done.Set(); }));
+                Assert.True(done.Wait(5000));
+                using (var next = new CameraCapture(CameraType.Canon, 0, device.DeviceName, device.SerialNumber, null))
+                {
+                    Assert.NotNull(WaitForFrame(next));
+                }
+            }
+            finally
+            {
+                CanonDevicesManager.Stop();
+            }
+        }
+
+        [Fact]
+        public void CanonShotRejectedByAnUnpluggedCameraLeavesLiveViewRunning()
+        {
+            CanonDevicesManager.Start();
+            try
+            {
+                var device = Assert.Single(CanonDevicesManager.GetCameras());
+                using (var unplugged = new CameraCapture(CameraType.Canon, 0, device.DeviceName, device.SerialNumber, null))
+                {
+                    CanonDevicesManager.Stop();
+                    Assert.True(unplugged.Capture(Path.Combine(Dir, "rejected.jpg"), path => { }));
+                    // Plugged in again: GetCameras starts the manager anew.
+                    device = Assert.Single(CanonDevicesManager.GetCameras());
+                    using (var camera = new CameraCapture(CameraType.Canon, 0, device.DeviceName, device.SerialNumber, null))
                     {
-                        Thread.Sleep(100);
+                        Assert.NotNull(WaitForFrame(camera));
                     }
                 }
             }

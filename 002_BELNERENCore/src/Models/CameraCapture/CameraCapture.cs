@@ -160,8 +160,7 @@ namespace BELNEREN.Core.Models.CameraCapture
         }
 
         /// <summary>
-        /// Ownership of the returned image depends on the back end: uEye returns a clone, while the
-        /// Canon path returns its shared buffer.
+        /// Every back end returns a copy, which the caller owns and may dispose.
         /// </summary>
         public IImage Image => icc?.Image;
         /// <summary>

@@ -173,11 +173,11 @@ namespace BELNEREN.Core.Models.CameraCapture
                 if (!isLive)
                 {
                     isLive = true;
-                    // The decrement is guarded so the shared counter never goes below zero if both
-                    // the timeout and the completion event release the same task.
-                    if (CaptureTasks > 0)
+                    // A decrement below zero is undone, so the shared counter never stays below zero if
+                    // both the timeout and the completion event release the same task.
+                    if (Interlocked.Decrement(ref CaptureTasks) < 0)
                     {
-                        CaptureTasks--;
+                        Interlocked.Increment(ref CaptureTasks);
                     }
 
                     lastStartCaptureTime = null;
@@ -230,13 +230,13 @@ namespace BELNEREN.Core.Models.CameraCapture
                 }
            
 
-                // Returns the shared buffer, not a copy, and only while the device reports it is
+                // Returns a copy of the shared buffer, and only while the device reports it is
                 // connected; otherwise it returns null even if a stale frame exists.
                 if (DataFormat.GetBoolean(capture?.IsConnected))
                 {
                     lock (lockObject)
                     {
-                        return image;
+                        return image?.Clone();
                     }
                 }
                 return null;
@@ -252,8 +252,7 @@ namespace BELNEREN.Core.Models.CameraCapture
         {
             get
             {
-                // Image returns the shared buffer here, so this using disposes the live image that
-                // later calls still reference.
+                // Image returns a copy, so this using disposes only that copy.
                 using (IImage input = Image)
                 {
                     return input?.Resize(0.25);
@@ -338,6 +337,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 if (capture != null)
                 {
                     capture.PhotoCaptured -= Capture_PhotoCaptured;
+                    capture.CameraDisconnected -= Capture_CameraDisconnected;
                 }
 
                 capture = null;
@@ -419,8 +419,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                     string targetFilename = Path.Combine(dir, name + ext);
 
                     // The transfer runs inside a no-GC region of 5 MB. If the transfer throws,
-                    // ResumeGarbageCollection is skipped and the region stays open until the
-                    // runtime ends it.
+                    // the catch below ends the region.
                     SuspendGarbageCollection();
                     eventArgs.CameraDevice.TransferFile(eventArgs.Handle, targetFilename);
                     ResumeGarbageCollection();
@@ -436,17 +435,22 @@ namespace BELNEREN.Core.Models.CameraCapture
             }
             catch (Exception exc)
             {
+                ResumeGarbageCollection();
                 DebugLogHelper.LogException(exc);
             }
             finally
             {
                 // Runs even when the guard skipped the transfer. Every PhotoCaptured event resumes
-                // live view and releases one pending task.
-                capture.IsBusy =false;
-                isLive = true;
-                if (CaptureTasks > 0)
+                // live view and releases one pending task. The device is the event's, as capture is
+                // null once this instance has been disposed.
+                if (eventArgs?.CameraDevice != null)
                 {
-                    CaptureTasks --;
+                    eventArgs.CameraDevice.IsBusy = false;
+                }
+                isLive = true;
+                if (Interlocked.Decrement(ref CaptureTasks) < 0)
+                {
+                    Interlocked.Increment(ref CaptureTasks);
                 }
 
                 lastStartCaptureTime = null;
@@ -567,19 +571,19 @@ namespace BELNEREN.Core.Models.CameraCapture
         /// <returns></returns>
         public bool Capture(string filePath, Action<string> finishCapture)
         {
-            if (capture != null)
+            checkIsBusyForLongTime();
+            if (capture != null && !lastStartCaptureTime.HasValue)
             {
                 try
                 {
                     // The target path and callback are stored per instance, so a second Capture
-                    // before the first photo arrives replaces them, and the first photo is saved
-                    // under the newer request.
+                    // is refused while the first is pending (until its photo, failure or timeout).
                     lastCaptureFilePath = filePath;
                     lastFinishCaptureAction = finishCapture;
                     isLive = false;
                     // Increments the static counter shared by all Canon instances. This pauses
                     // live-view polling everywhere until a completion or a timeout decrements it.
-                    CaptureTasks++;
+                    Interlocked.Increment(ref CaptureTasks);
                     lastStartCaptureTime = DateTime.Now;
                     // The shot is triggered on a worker thread and the method returns true at
                     // once. True means the request was queued, not that a photo was taken.
@@ -610,6 +614,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 try
                 {
                     capture.CapturePhoto();
+                    return;
                 }
                 catch (DeviceException exc)
                 {
@@ -630,6 +635,15 @@ namespace BELNEREN.Core.Models.CameraCapture
                 }
             }
             while (shouldRepeat && repeat < 35);
+            // The shot was refused or the retries ran out, so no photo event follows: live view
+            // resumes and the pending task is released.
+            isLive = true;
+            if (Interlocked.Decrement(ref CaptureTasks) < 0)
+            {
+                Interlocked.Increment(ref CaptureTasks);
+            }
+
+            lastStartCaptureTime = null;
         }
 
         private void Focus()
@@ -670,8 +684,7 @@ namespace BELNEREN.Core.Models.CameraCapture
 
         public uint TransferProgress { get; private set; } = 0;
         /// <summary>
-        /// Static and shared across instances. The ++ and -- are not atomic even though the field
-        /// is volatile.
+        /// Static and shared across instances, so it is changed only through Interlocked.
         /// </summary>
         public static volatile int CaptureTasks = 0;
         public int FramesCount { get; private set; } = 0;
