@@ -13,7 +13,8 @@ namespace BELNEREN.Core.Managers
 
         private static CameraDeviceManager instance = null;
         /// <summary>
-        /// Pauses briefly after CloseAll and clears the instance even when closing throws.
+        /// Pauses briefly after CloseAll, and removes the log handlers and clears the instance even
+        /// when closing throws.
         /// </summary>
         public static void Stop()
         {
@@ -30,6 +31,9 @@ namespace BELNEREN.Core.Managers
             }
             finally
             {
+                Log.LogDebug -= Log_LogDebug;
+                Log.LogError -= Log_LogError;
+                Log.LogInfo -= Log_LogInfo;
                 instance = null;
             }
         }
@@ -50,8 +54,8 @@ namespace BELNEREN.Core.Managers
             };
             instance.ConnectToCamera();
 
-            // Handlers are added on every Start but never removed by Stop, so restarting adds
-            // duplicate log and connection handlers.
+            // The log handlers are static and removed again by Stop; the connection handlers go
+            // with the instance.
             Log.LogDebug += Log_LogDebug;
             Log.LogError += Log_LogError;
             Log.LogInfo += Log_LogInfo;
