@@ -442,6 +442,46 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
+        public void ClonedSceneKeepsItsReferenceImage()
+        {
+            var clone = new CameraScene("scene", 1, Img(Picture())).Clone();
+            using (var image = clone.Image)
+            {
+                Assert.Equal(new Size(W, H), image.Size);
+                Assert.Equal(new Size(W, H), clone.ImageSize);
+            }
+        }
+
+        [Fact]
+        public void SceneWithoutReferenceImageComparesToNoResults()
+        {
+            var scene = new CameraScene();
+            scene.AddShape(Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 20, 20, 150, 150));
+            Assert.Empty(Compare(scene, Img(Picture())));
+            Assert.False(scene.IsTaskRuning);
+        }
+
+        [Fact]
+        public void AutoContrastListWithoutTransformationsOrCapture()
+        {
+            var regions = new List<IShape>() { Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 200, 170, 300, 230) };
+            using (var reference = Img(Picture()))
+            {
+                Assert.Single(reference.CalculateShapeAutoContrast(Img(Picture()), regions, null).Result);
+                Assert.Empty(reference.CalculateShapeAutoContrast(null, regions, null).Result);
+            }
+        }
+
+        [Fact]
+        public void DisposingAClonedBarcodeResultKeepsTheOriginal()
+        {
+            var original = new ShapeBARResult(Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 20, 20, 150, 150), new BARResults() { Results = { new BARResult() { Barcode = "BELNEREN-42" } } });
+            original.Clone().Dispose();
+            Assert.Equal(1, original.ResultsCount);
+            Assert.Equal("BELNEREN-42", original.FirstBarcode);
+        }
+
+        [Fact]
         public void DrawnCircleFollowsItsWidthAndHeight()
         {
             var circle = Shape<Shp.Circle>(ComparisonMethod.GrayPoints, 50, 80, 150, 120);

@@ -66,9 +66,9 @@ namespace BELNEREN.Core.Models.Barcode
 
         public ShapeBARResult Clone()
         {
-            // Shares the same Shape and Results, so disposing either copy disposes the results of
-            // both.
-            return new ShapeBARResult(this.Shape, Results);
+            // Shares the same Shape but copies the Results, so disposing either copy leaves the
+            // results of the other.
+            return new ShapeBARResult(this.Shape, Results?.Clone());
         }
 
         public void Dispose()

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using Rectangle = BELNEREN.Core.Models.Shape.Rectangle;
 
 namespace BELNEREN.Core.Models.Camera
@@ -487,9 +488,9 @@ namespace BELNEREN.Core.Models.Camera
                 // Order matters. Transformations come first because both the auto-contrast step
                 // and the comparison take shapesTransformations, and the comparison also takes the
                 // auto-contrast results.
-                shapesTransformations = await sourceImage?.CalculateShapeTransformation(cimage, shapes, 0.7f);
-                shapesAutoContrasts = await sourceImage?.CalculateShapeAutoContrast(cimage, autoContrastShapes, shapesTransformations);
-                shapesComparisonResults = await sourceImage?.Compare(cimage, shapes, shapesTransformations, shapesAutoContrasts);
+                shapesTransformations = await (sourceImage?.CalculateShapeTransformation(cimage, shapes, 0.7f) ?? Task.FromResult(shapesTransformations));
+                shapesAutoContrasts = await (sourceImage?.CalculateShapeAutoContrast(cimage, autoContrastShapes, shapesTransformations) ?? Task.FromResult(shapesAutoContrasts));
+                shapesComparisonResults = await (sourceImage?.Compare(cimage, shapes, shapesTransformations, shapesAutoContrasts) ?? Task.FromResult(shapesComparisonResults));
             }
 
             // Results are published only after every step has finished. Each list is swapped whole
@@ -542,11 +543,11 @@ namespace BELNEREN.Core.Models.Camera
             // part in barcode scanning.
             using (IImage sourceImage = Image)
             {
-                shapesTransformations = await sourceImage?.CalculateShapeTransformation(capturedImage, shapes, 0.7f);
-                shapesAutoContrasts = await sourceImage?.CalculateShapeAutoContrast(capturedImage, autoContrastShapes, shapesTransformations);
+                shapesTransformations = await (sourceImage?.CalculateShapeTransformation(capturedImage, shapes, 0.7f) ?? Task.FromResult(shapesTransformations));
+                shapesAutoContrasts = await (sourceImage?.CalculateShapeAutoContrast(capturedImage, autoContrastShapes, shapesTransformations) ?? Task.FromResult(shapesAutoContrasts));
                 // Barcodes are read from the captured image itself, using the transformations and
                 // contrast values measured against the reference.
-                shapesScanBarcodeResults = await capturedImage?.ScanBarcodes(shapes, shapesTransformations, shapesAutoContrasts);
+                shapesScanBarcodeResults = await (capturedImage?.ScanBarcodes(shapes, shapesTransformations, shapesAutoContrasts) ?? Task.FromResult(shapesScanBarcodeResults));
             }
 
             lock (locA)
@@ -600,7 +601,7 @@ namespace BELNEREN.Core.Models.Camera
 
         public CameraScene Clone()
         {
-            CameraScene nCM = new CameraScene(Name, Number);
+            CameraScene nCM = new CameraScene() { Name = Name, Number = Number };
             nCM.AlternativeImagesData = AlternativeImagesData?.Select(x => x.Clone()).ToList();
             nCM.ImageData = ImageData?.Clone();
             // The ID is copied, so the clone has the same identity as this scene.

@@ -1039,7 +1039,7 @@ namespace BELNEREN.Core.Models.Image
         public async Task<List<ShapeAutoContrast>> CalculateShapeAutoContrast(IImage capturedImage, List<IShape> autoContrastShapes, List<ShapeTransformation> transformations)
         {
             List<ShapeAutoContrast> lst = new List<ShapeAutoContrast>();
-            if (IsEmpty || capturedImage.IsEmpty || autoContrastShapes == null || autoContrastShapes.Count == 0)
+            if (IsEmpty || capturedImage == null || capturedImage.IsEmpty || autoContrastShapes == null || autoContrastShapes.Count == 0)
             {
                 return lst;
             }
@@ -1049,7 +1049,7 @@ namespace BELNEREN.Core.Models.Image
             {
                 // Each auto contrast shape takes the transformation of the shape it links to, so
                 // it is measured where that shape moved.
-                tasks.Add(CalculateShapeAutoContrast(capturedImage, autoContrastShape, transformations.FirstOrDefault(x => x.ShapeID == autoContrastShape.LinkedShapeID))
+                tasks.Add(CalculateShapeAutoContrast(capturedImage, autoContrastShape, transformations?.FirstOrDefault(x => x.ShapeID == autoContrastShape.LinkedShapeID))
                      .ContinueWith(t =>
                      {
                          lock (lst)
@@ -1077,7 +1077,7 @@ namespace BELNEREN.Core.Models.Image
             AvgValue avgCaptured = new AvgValue();
             ShapeAutoContrast res = new ShapeAutoContrast(autoContrastShape, avgSource, avgCaptured);
 
-            if (IsEmpty || capturedImage.IsEmpty || autoContrastShape == null || autoContrastShape.IsEmpty)
+            if (IsEmpty || capturedImage == null || capturedImage.IsEmpty || autoContrastShape == null || autoContrastShape.IsEmpty)
             {
                 return res;
             }
