@@ -383,7 +383,7 @@ namespace BELNEREN.Core.Models.Camera
         public List<Models.AutoContrast.ShapeAutoContrast> LastShapesAutoContrasts()
         {
             List<Models.AutoContrast.ShapeAutoContrast> l = new List<Models.AutoContrast.ShapeAutoContrast>();
-            lock (locT)
+            lock (locA)
                 l.AddRange(lastShapesAutoContrasts.Select(x => x.Clone()));
 
             return l;

@@ -787,11 +787,17 @@ namespace BELNEREN.Core.Models.Image
 
             if (Channels == 1)
             {
-                denseHistogram.Calculate(new[] { GImage[channelIndex] }, true, null);
+                using (Image<Gray, ushort> channel = GImage[channelIndex])
+                {
+                    denseHistogram.Calculate(new[] { channel }, true, null);
+                }
             }
             else
             {
-                denseHistogram.Calculate(new[] { CImage[channelIndex] }, true, null);
+                using (Image<Gray, ushort> channel = CImage[channelIndex])
+                {
+                    denseHistogram.Calculate(new[] { channel }, true, null);
+                }
             }
         }
 
@@ -856,6 +862,7 @@ namespace BELNEREN.Core.Models.Image
                 // 57 becomes 50.
                 using (Image<Gray, ushort> img = GImage / normal)
                 {
+                    Image.Dispose();
                     Image = img * normal;
                 }
             }
@@ -863,6 +870,7 @@ namespace BELNEREN.Core.Models.Image
             {
                 using (Image<Bgr, ushort> img = CImage / normal)
                 {
+                    Image.Dispose();
                     Image = img * normal;
                 }
             }
