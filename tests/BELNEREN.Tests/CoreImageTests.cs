@@ -10,6 +10,7 @@ using BELNEREN.Core.Models.Comparers;
 using BELNEREN.Core.Models.Comparison;
 using BELNEREN.Core.Models.Filter;
 using BELNEREN.Core.Models.Image;
+using BELNEREN.Core.Models.Transform;
 using BELNEREN.DeepLearning.Helpers;
 using BELNEREN.DeepLearning.Models;
 using System;
@@ -492,6 +493,20 @@ namespace BELNEREN.Tests
                 double Lit(int x, int y) => image.CloneRectangle(new Rectangle(x, y, 1, 1)).GetAverage().I;
                 Assert.True(Lit(circle.Rectangle.Right, circle.Center.Y) > 0 && Lit(circle.Center.X, circle.Rectangle.Bottom) > 0);
                 Assert.Equal(0, Lit(circle.Center.X, circle.Center.Y + circle.Width / 2));
+            }
+        }
+
+        [Fact]
+        public void DrawingOnAPreviewLeavesTheTransformationAsItWas()
+        {
+            var link = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 40, 40, 100, 100);
+            link.IsLinkShape = true;
+            var moved = new ShapeTransformation(link, new Transformation() { Offset = new CPoint(10, 10) });
+            using (var preview = new CImage(W / 2, H / 2, 255))
+            {
+                preview.SetZero();
+                preview.Draw(new Size(W, H), link, moved, null, true, false, false, false);
+                Assert.Equal(new CPoint(10, 10), moved.Transformation.Offset);
             }
         }
     }

@@ -466,10 +466,10 @@ namespace BELNEREN.Core.Models.Image
 
             if (transformation != null & livePreview && (shape.IsLinkShape || !shape.LinkedShapeID.IsEmpty()))
             {
-                var transAgain = transformation.Transformation;
+                var transAgain = transformation.Transformation.Clone();
                 transAgain.ApplayScaleToOffset(scale);
-                shape = shape.ApplayTransformation(transformation.Transformation);
-                points = points.Select(x => x.ApplyTransformation(transformation.Transformation)).ToList();
+                shape = shape.ApplayTransformation(transAgain);
+                points = points.Select(x => x.ApplyTransformation(transAgain)).ToList();
             }
 
             if (!isError && drawOnlyErrorShapes)
