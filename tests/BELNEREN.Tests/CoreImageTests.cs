@@ -400,6 +400,21 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
+        public void C6_IntersectFindsOverlapsWithNoCornerInside()
+        {
+            Shp.Rectangle Rect(params int[] xy) => Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, xy);
+            Shp.Polygon Poly(params int[] xy) => Shape<Shp.Polygon>(ComparisonMethod.GrayPoints, xy);
+            // Two bars crossing like a plus; a rectangle and a triangle inside larger shapes (only the larger one holding the smaller is no intersection).
+            Assert.True(Rect(0, 40, 100, 60).Intersect(Rect(40, 0, 60, 100)));
+            Assert.True(Rect(40, 40, 60, 60).Intersect(Rect(0, 0, 100, 100)) && !Rect(0, 0, 100, 100).Intersect(Rect(40, 40, 60, 60)));
+            var u = Poly(0, 0, 100, 0, 100, 100, 70, 100, 70, 30, 30, 30, 30, 100, 0, 100);
+            Assert.True(Poly(40, 5, 60, 5, 50, 20).Intersect(u));
+            // A bar resting on both legs of the U crosses its notch: all corners inside, yet not contained.
+            Assert.True(!u.Contains(Rect(10, 50, 90, 60)) && u.Intersect(Rect(10, 50, 90, 60)));
+            Assert.True(u.Intersect(Poly(10, 50, 90, 50, 90, 60, 10, 60)));
+        }
+
+        [Fact]
         public void CellsWithADefectFailUntilDeleted()
         {
             var scene = Scene(ComparisonMethod.GrayPoints);

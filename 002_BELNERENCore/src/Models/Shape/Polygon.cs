@@ -115,6 +115,15 @@ namespace BELNEREN.Core.Models.Shape
                         return false;
                     }
                 }
+
+                // A concave polygon can hold every corner while its notch crosses an edge.
+                for (int i = 0, j = Points.Count - 1; i < Points.Count; j = i++)
+                {
+                    if (intersectWithRect(Points[j], Points[i], rec))
+                    {
+                        return false;
+                    }
+                }
             }
             else if (shape is Polygon)
             {
@@ -123,6 +132,14 @@ namespace BELNEREN.Core.Models.Shape
                 foreach (CPoint p in poly.Points)
                 {
                     if (!Contains(p))
+                    {
+                        return false;
+                    }
+                }
+
+                for (int i = 0, j = poly.Points.Count - 1; i < poly.Points.Count; j = i++)
+                {
+                    if (intersectWithPolygon(poly.Points[j], poly.Points[i], this))
                     {
                         return false;
                     }
@@ -205,8 +222,9 @@ namespace BELNEREN.Core.Models.Shape
         public override bool Intersect(IShape shape)
         {
 
-            // Full containment is not reported as intersection.
+            // Containing the other shape is not reported as intersection; lying inside it is.
             if (Contains(shape)) return false;
+            if (shape.Contains(this)) return true;
 
             if (shape is Circle)
             {
@@ -236,7 +254,7 @@ namespace BELNEREN.Core.Models.Shape
             {
                 Polygon poly = shape as Polygon;
                 // Only the other polygon's vertices are tested here. A polygon enclosing this one
-                // is caught by the edge crossing tests below.
+                // is caught above.
                 foreach (CPoint p in poly.Points)
                 {
                     if (Contains(p))

@@ -114,15 +114,17 @@ namespace BELNEREN.Core.Models.Shape
         public override bool Intersect(Interfaces.IShape shape)
         {
             // Full containment is not counted as an intersection, so a shape lying entirely inside
-            // returns false.
+            // returns false; a shape holding this one entirely returns true.
             if (Contains(shape)) return false;
+            if (shape.Contains(this)) return true;
             if (shape is Circle)
             {
                 Circle c = shape as Circle;
                 // Circle overlap is worked out by the circle, with this rectangle as the argument.
                 return c.Intersect(this);
             }
-            // Only the other rectangle's corners are tested against this one, not the reverse.
+            // The other rectangle's corners are tested first; one crossing this one with no corner
+            // inside is found by the overlap of both spans.
             if (shape is Rectangle)
             {
                 Rectangle rec = shape as Rectangle;
@@ -131,6 +133,8 @@ namespace BELNEREN.Core.Models.Shape
                 {
                     if (Contains(p)) return true;
                 }
+                return rec.TopLeftPoint.X <= TopLeftPoint.X + Width && TopLeftPoint.X <= rec.TopLeftPoint.X + rec.Width
+                    && rec.TopLeftPoint.Y <= TopLeftPoint.Y + Height && TopLeftPoint.Y <= rec.TopLeftPoint.Y + rec.Height;
             }
             if (shape is Polygon)
             {
