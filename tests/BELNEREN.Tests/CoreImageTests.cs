@@ -220,15 +220,17 @@ namespace BELNEREN.Tests
             }
             shape.ComparisonSettings.Settings[0].TrainingModel = isAnn ? new ANNTrainer().Train(set, new TrainingParameters()) : new SVMTrainer().Train(set, new TrainingParameters());
 
-            bool Error(IImage captured)
+            bool Error(IImage captured, int total = 0)
             {
                 IComparer comparer = perceptual ? (IComparer)new PerceptualDLComparer(isAnn) : new EdgeDLComparer(isAnn);
-                var results = new BELNERENResults();
+                var results = new BELNERENResults() { TotalPointsInShape = total };
                 results.Results.Add(comparer.Compare(Region(7, null), captured, shape, null, results, bound, shape.ComparisonSettings.Settings[0]).Result);
                 return new ShapeBELNERENResult(shape, results).Error;
             }
             Assert.False(Error(Region(7, null)));
             Assert.True(Error(Region(7, Defect)));
+            // A larger total fixed before (results shared with a larger shape) is not a range for this shape's points.
+            Assert.Null(Record.Exception(() => Error(Region(7, null), 4 * bound.Width * bound.Height)));
         }
 
         [Fact]
@@ -237,18 +239,20 @@ namespace BELNEREN.Tests
             var shape = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 20, 20, 150, 150);
             var setting = shape.ComparisonSettings.Settings[0];
             setting.ShapeBarcodeSettings = new ShapeBARSettings() { FilterMethod = BarcodeFilterMethod.StartWith, Values = { "belneren" } };
-            bool Error(string text)
+            bool Error(string text, int total = 0)
             {
                 using (var captured = Img(Picture(draw: QrCode(text))).CloneRectangle(shape.Rectangle))
                 using (var comparer = new BarcodeComparer())
                 {
-                    var results = new BELNERENResults();
+                    var results = new BELNERENResults() { TotalPointsInShape = total };
                     results.Results.Add(comparer.Compare(captured, captured, shape, null, results, shape.Rectangle, setting).Result);
                     return new ShapeBELNERENResult(shape, results).Error;
                 }
             }
             Assert.False(Error("BELNEREN-42"));
             Assert.True(Error("OTHER-42"));
+            // A larger total fixed before (results shared with a larger shape): the match still passes.
+            Assert.False(Error("BELNEREN-42", 4 * shape.Width * shape.Height));
         }
 
         static Action<Graphics> QrCode(string text) => g =>

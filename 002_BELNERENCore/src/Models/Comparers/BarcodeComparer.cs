@@ -87,16 +87,15 @@ namespace BELNEREN.Core.Models.Comparers
             // otherwise. CompareMatching keeps the first min points, and CompareNotMatching keeps
             // the rest. For example, with 200 points and a match, Matching keeps 200 and
             // NotMatching keeps 0.
-            var min = finded ? results.TotalPointsInShape : 0;
+            var min = finded ? result.ComparisonPoints.Count : 0;
             if (belnerenSetting.ComparisonType == ComparisonType.CompareMatching)
             {
-                // RemoveRange throws if the list holds fewer points than the shared total, for
-                // instance when this shape is smaller than the one that set the total.
-                result.ComparisonPoints.RemoveRange(min, Math.Max(0, results.TotalPointsInShape - min));
+                // Counted on this list, not the shared total, which a larger shape may have set.
+                result.ComparisonPoints.RemoveRange(min, Math.Max(0, result.ComparisonPoints.Count - min));
             }
             else if (belnerenSetting.ComparisonType == ComparisonType.CompareNotMatching)
             {
-                result.ComparisonPoints.RemoveRange(Math.Max(0, results.TotalPointsInShape - min), min);
+                result.ComparisonPoints.RemoveRange(Math.Max(0, result.ComparisonPoints.Count - min), min);
             }
             return result;
         }

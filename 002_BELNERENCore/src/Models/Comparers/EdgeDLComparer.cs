@@ -61,15 +61,16 @@ namespace BELNEREN.Core.Models.Comparers
                     var max = predict.Result;
                     // The prediction is scaled to a point count. For example, 0.4 over 100 points
                     // keeps 40 points under CompareMatching and 60 under CompareNotMatching. The
-                    // fraction is truncated, and values outside 0 to 1 make RemoveRange throw.
-                    var min = (int)(max * results.TotalPointsInShape);
+                    // fraction is truncated, and values outside 0 to 1 make RemoveRange throw. The
+                    // count is taken from this list, not from a shared total an earlier comparer set.
+                    var min = (int)(max * result.ComparisonPoints.Count);
                     if (belnerenSetting.ComparisonType == ComparisonType.CompareMatching)
                     {
-                        result.ComparisonPoints.RemoveRange(min, Math.Max(0, results.TotalPointsInShape - min));
+                        result.ComparisonPoints.RemoveRange(min, Math.Max(0, result.ComparisonPoints.Count - min));
                     }
                     else if (belnerenSetting.ComparisonType == ComparisonType.CompareNotMatching)
                     {
-                        result.ComparisonPoints.RemoveRange(Math.Max(0, results.TotalPointsInShape - min), min);
+                        result.ComparisonPoints.RemoveRange(Math.Max(0, result.ComparisonPoints.Count - min), min);
                     }
                     return result;
                 }
