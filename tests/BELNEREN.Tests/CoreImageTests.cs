@@ -262,6 +262,23 @@ namespace BELNEREN.Tests
         };
 
         [Fact]
+        public void C2_AntiCorrelatedCaptureDiffersEverywhere()
+        {
+            int Rate(ComparisonMethod method, Bitmap reference, Bitmap captured)
+            {
+                var scene = new CameraScene("scene", 1, Img(reference));
+                scene.AddShape(Shape<Shp.Rectangle>(method, 20, 20, 150, 150));
+                return Compare(scene, Img(captured)).Values.Single().RateForSelectedSetting();
+            }
+            var negative = Picture();
+            for (int x = 0; x < W; x++)
+                for (int y = 0; y < H; y++) { var c = negative.GetPixel(x, y); negative.SetPixel(x, y, Color.FromArgb(255 - c.R, 255 - c.G, 255 - c.B)); }
+            // The histograms of a plain capture in another colour, and a picture and its negative, are anti-correlated: no point matches.
+            Assert.Equal(100, Rate(ComparisonMethod.HistogramPoints, Picture(draw: g => g.Clear(Color.White)), Picture(draw: g => g.Clear(Color.Black))));
+            Assert.Equal(100, Rate(ComparisonMethod.FeaturePoints, Picture(), negative));
+        }
+
+        [Fact]
         public void C3_LinkShapeFollowsAShiftedCapture()
         {
             var scene = new CameraScene("scene", 1, Img(Picture()));

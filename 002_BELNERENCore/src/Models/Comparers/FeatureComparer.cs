@@ -21,8 +21,9 @@ namespace BELNEREN.Core.Models.Comparers
             result.ComparisonPoints = await source.ShowOnlyShapePoints(captured, shape, childrenShapes);
             if (results.TotalPointsInShape == 0) { results.TotalPointsInShape = result.ComparisonPoints.Count; }
             double max = await source.CompareFeatures(captured);
-            // For example, a similarity of 0.4 with 500 points gives 200 points.
-            int numPoints = (int)(max * results.TotalPointsInShape);
+            // For example, a similarity of 0.4 with 500 points gives 200 points. A negative
+            // correlation counts as 0.
+            int numPoints = (int)(Math.Max(0, max) * results.TotalPointsInShape);
 
             if(belnerenSetting.ComparisonType == ComparisonType.CompareMatching)
             {

@@ -47,8 +47,8 @@ namespace BELNEREN.Core.Models.Comparers
                     var cGreen = CvInvoke.CompareHist(hGreen, hcGreen, Emgu.CV.CvEnum.HistogramCompMethod.Correl);
                     var cRed = CvInvoke.CompareHist(hRed, hcRed, Emgu.CV.CvEnum.HistogramCompMethod.Correl);
                     // The weakest channel decides; for example correlations 0.9, 0.7, 0.95 with
-                    // 1000 points give min 700.
-                    var min = (int)(Math.Min(Math.Min(cBlue, cGreen), cRed) * results.TotalPointsInShape);
+                    // 1000 points give min 700. A negative correlation counts as 0.
+                    var min = (int)(Math.Max(0, Math.Min(Math.Min(cBlue, cGreen), cRed)) * results.TotalPointsInShape);
                     if (belnerenSetting.ComparisonType == ComparisonType.CompareMatching)
                         result.ComparisonPoints.RemoveRange(min, Math.Max(0, results.TotalPointsInShape - min));
                     else if (belnerenSetting.ComparisonType == ComparisonType.CompareNotMatching)
