@@ -66,9 +66,12 @@ namespace BELNEREN.Core.Models.Comparers
                 }
                 return (await comparer?.Compare(source, captured, shape, childrenShapes, results, shapeBound, belnerenSetting)) ?? new BELNERENResult(belnerenSetting.ID);
             }
-            catch
+            catch (Exception exc)
             {
-                return new BELNERENResult(belnerenSetting.ID);
+                // A comparison that throws gives no result, so the caller can fail the shape
+                // instead of reading an empty result as no points found.
+                DebugLogHelper.LogException(exc);
+                return null;
             }
         }
         public void Dispose()

@@ -249,6 +249,12 @@ namespace BELNEREN.Core.Models.Image
                                     }
 
                                     var belnerenResult = await comparer.Compare(sourceShapeImage, capturedShapeImage, shape, shapeChilds, belnerenResults, bound, cs);
+                                    if (belnerenResult == null)
+                                    {
+                                        // The comparison failed, so the shape does not pass.
+                                        results.ForceSetError(true);
+                                        continue;
+                                    }
                                     belnerenResults.Results.Add(belnerenResult);
                                 }
                             }
