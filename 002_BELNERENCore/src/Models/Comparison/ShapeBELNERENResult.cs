@@ -111,7 +111,7 @@ namespace BELNEREN.Core.Models.Comparison
         bool CompareLowHighRatioWithRate(BELNERENSetting setting, int rate)
         {
             // NotMatching counts differing points, so a rate inside (Low, High] is an error. With
-            // the defaults 1 and 100, a rate of 0 passes and 1 to 100 fail.
+            // the defaults 1 and 100, a rate of 0 or 1 passes and 2 to 100 fail.
             if (setting.ComparisonType == Enums.ComparisonType.CompareNotMatching)
             {
                 return rate > setting.ComparisonLowRatio && rate <= setting.ComparisonHighRatio;
