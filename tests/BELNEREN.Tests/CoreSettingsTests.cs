@@ -41,6 +41,7 @@ namespace BELNEREN.Tests
     {
         static readonly FieldInfo settingsCache = typeof(AppSettingsHelper).GetField("sets", BindingFlags.NonPublic | BindingFlags.Static);
         static readonly FieldInfo savesRunning = typeof(AppSettingsHelper).GetField("isWriting", BindingFlags.NonPublic | BindingFlags.Static);
+        static readonly FieldInfo logWriterRunning = typeof(DebugLogHelper).GetField("IsRuning", BindingFlags.NonPublic | BindingFlags.Static);
 
         readonly string originalDirectory = Directory.GetCurrentDirectory();
         readonly string originalFilePath = WorkingFileHelper.FilePath;
@@ -115,10 +116,23 @@ namespace BELNEREN.Tests
             WaitForSettingsSaved();
             Assert.True(File.Exists("Settings_backup.set"));
 
-            File.WriteAllText("Settings.set", "{\"LastOpenedFi");
+            // A save cut off after more than 50 bytes; the backup must still hold the settings at the next start.
+            File.WriteAllText("Settings.set", "{\"LastOpenedFilePath\": \"Projects/Line 4/Housing top.blr\", \"Standb");
             RestartSettings();
 
             Assert.Equal(Path.Combine("Projects", "Line 4", "Housing top.blr"), AppSettingsHelper.Get(SettingOption.LastOpenedFilePath, ""));
+            RestartSettings();
+            Assert.Equal(Path.Combine("Projects", "Line 4", "Housing top.blr"), AppSettingsHelper.Get(SettingOption.LastOpenedFilePath, ""));
+        }
+
+        [Fact]
+        public void XmlContentIsReadPastCommentsAndTextAndSetInMemory()
+        {
+            var xml = new XMLFile(fileContent: "<configuration><!-- updater --><name>Updater</name><add key=\"local_version\" value=\"3\"/></configuration>");
+            Assert.Equal("3", xml.GetValue("local_version"));
+
+            xml.SetValue("local_version", "4");
+            Assert.Equal("4", xml.GetValue("local_version"));
         }
 
         [Fact]
@@ -215,6 +229,22 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
+        public void LinesLoggedFromManyThreadsAtOnceAllReachTheLogFile()
+        {
+            // No writer runs yet, so each of the threads may start one.
+            WaitFor(() => !(bool)logWriterRunning.GetValue(null));
+            var start = new Barrier(16);
+            var threads = Enumerable.Range(1, 16).Select(n => new Thread(() => { start.SignalAndWait(); DebugLogHelper.LogInfo($"camera {n} ready"); })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+
+            string file = Path.Combine("DebugLog", $"log[{DateTime.Today:yyyy-MM-dd}].txt");
+            Func<int, bool> written = n => File.ReadAllText(file).Contains($"camera {n} ready");
+            WaitFor(() => File.Exists(file) && Enumerable.Range(1, 16).All(written));
+            Assert.All(Enumerable.Range(1, 16), n => Assert.True(written(n), $"camera {n} ready"));
+        }
+
+        [Fact]
         public void LoggedExceptionGoesToTodaysLogFileAndLogHandler()
         {
             string raised = null;
@@ -258,6 +288,15 @@ namespace BELNEREN.Tests
             Assert.EndsWith(",Device,OK", lines[1]);
             Assert.EndsWith(",Device,NOK", lines[2]);
             Assert.Equal(new[] { Path.GetFullPath(file) }, CSVFileLogHelper.GetLogFilesPaths().Select(Path.GetFullPath));
+        }
+
+        [Fact]
+        public void CsvLogFolderThatCannotBeMadeGivesNoFiles()
+        {
+            // A file stands where the log folder should be.
+            File.WriteAllText(GeneralSettingsHelper.LogDirectory, "");
+
+            Assert.Empty(CSVFileLogHelper.GetLogFilesPaths());
         }
 
         static void WriteLanguageFile(string name, params string[] keysAndValues)

@@ -87,17 +87,20 @@ namespace BELNEREN.Core.Helpers
             lock (lockObject)
             {
                 // Falls back to the backup file when the main file is missing or empty, and to an
-                // empty set when both fail.
+                // empty set when both fail. Only a main file that was read is copied to the backup.
                 var set = VersionHelper.SettingsFilePath.FromJsonFile<Dictionary<SettingOption, object>>();
                 if (set == null || set.Count <= 0)
                 {
                     set = VersionHelper.SettingsBackupFilePath.FromJsonFile<Dictionary<SettingOption, object>>();
                 }
+                else
+                {
+                    TryTakeBackup();
+                }
                 if (set == null)
                 {
                     set = new Dictionary<SettingOption, object>();
                 }
-                TryTakeBackup();
                 return set;
             }
         }

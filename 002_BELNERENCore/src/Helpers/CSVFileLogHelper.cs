@@ -67,7 +67,7 @@ namespace BELNEREN.Core.Helpers
                 {
                     Directory.CreateDirectory(logDir);
                 }
-                catch { }
+                catch { return new List<string>(); }
             }
             // Paths are sorted in descending order before filtering, and only files whose name
             // starts with "Log" are kept.

@@ -54,11 +54,11 @@ namespace BELNEREN.Core.Helpers
                 lock (LockObject)
                 {
                     logsQueue.Add(msg);
-                }
 
-                if (!IsRuning)
-                {
-                    StartLog();
+                    if (!IsRuning)
+                    {
+                        StartLog();
+                    }
                 }
 
                 LogHandler?.Invoke(null, new LogEventArgs(msg + Environment.NewLine, type));

@@ -59,7 +59,7 @@ namespace BELNEREN.Core.Models
             if (node == null) return String.Empty;
             // Keys are compared without regard to case or surrounding whitespace. A node whose key
             // matches but has no value attribute throws.
-            if (node.Attributes["key"]?.Value?.Trim()?.ToLower() == keyName.Trim().ToLower())
+            if (node.Attributes?["key"]?.Value?.Trim()?.ToLower() == keyName.Trim().ToLower())
             {
                 return node.Attributes["value"].Value.Trim();
             }
@@ -106,8 +106,8 @@ namespace BELNEREN.Core.Models
 
                 }
             }
-            // Writes to disk even when no key matched.
-            xmlDocument.Save(FileName);
+            // Writes to disk even when no key matched; an instance made from content has no file.
+            if (!FileName.IsEmpty()) xmlDocument.Save(FileName);
         }
 
         /// <summary>
