@@ -8,8 +8,10 @@ namespace BELNEREN.Core.Extensions
 		{
 			if (bitmap == null || bitmap.Size.IsEmpty) return;
 			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font font = new Font("Arial", 12))
+			using (SolidBrush brush = new SolidBrush(color))
 			{
-				g.DrawString(text, new Font("Arial", 12), new SolidBrush(color), x, y);
+				g.DrawString(text, font, brush, x, y);
 			}
 		}
 
@@ -17,8 +19,10 @@ namespace BELNEREN.Core.Extensions
 		{
 			if (bitmap == null || bitmap.Size.IsEmpty) return;
 			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font font = new Font("Arial", 12))
+			using (SolidBrush brush = new SolidBrush(color))
 			{
-				g.DrawString(text, new Font("Arial", 12), new SolidBrush(color), x, y);
+				g.DrawString(text, font, brush, x, y);
 			}
 		}
 	}

@@ -32,9 +32,10 @@ namespace BELNEREN.Core.Extensions
                 T value = default(T);
                 await Task.Run(() =>
                 {
-                    Monitor.Enter(s);
-                    value = JsonConvert.DeserializeObject<T>(s);
-                    Monitor.Exit(s);
+                    lock (s)
+                    {
+                        value = JsonConvert.DeserializeObject<T>(s);
+                    }
                 });
                 return value;
             }
@@ -274,7 +275,7 @@ namespace BELNEREN.Core.Extensions
                         {
                             string[] rows = Regex.Split(reader.ReadLine(), ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                             DataRow dr = dt.NewRow();
-                            for (int i = 0; i < headers.Length; i++)
+                            for (int i = 0; i < headers.Length && i < rows.Length; i++)
                             {
                                 dr[i] = rows[i].Trim();
                             }
@@ -309,7 +310,7 @@ namespace BELNEREN.Core.Extensions
                         {
                             string[] rows = Regex.Split(reader.ReadLine(), ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                             sb.Append("<tr>");
-                            for (int i = 0; i < headers.Length; i++)
+                            for (int i = 0; i < headers.Length && i < rows.Length; i++)
                             {
                                 sb.Append("<td>");
                                 sb.Append(rows[i].Trim());

@@ -9,6 +9,8 @@ namespace BELNEREN.Core.Helpers
 {
     public static class CSVFileLogHelper
     {
+        private static object lockObject = new object();
+
         /// <summary>
         /// This runs on a pool thread and any write error is caught and ignored, so the caller
         /// never learns whether the row was saved.
@@ -19,41 +21,44 @@ namespace BELNEREN.Core.Helpers
 
             await Task.Run(() =>
             {
-                string logDir = GeneralSettingsHelper.LogDirectory;
-                var filesList = GetLogFilesPaths();
-                string fpath = "";
-                if (filesList != null && filesList.Count > 0)
+                lock (lockObject)
                 {
-                    foreach (var p in filesList)
+                    string logDir = GeneralSettingsHelper.LogDirectory;
+                    var filesList = GetLogFilesPaths();
+                    string fpath = "";
+                    if (filesList != null && filesList.Count > 0)
                     {
-                        string fname = Path.GetFileName(p);
-                        // The day's file is matched by a "[dd_MM_yyyy].csv" suffix built from the
-                        // row's own date, not the current date, so each calendar day gets one
-                        // file.
-                        if (fname.EndsWith("[" + row.Date.Date.ToString("dd_MM_yyyy") + "].csv"))
+                        foreach (var p in filesList)
                         {
-                            fpath = p;
-                            break;
+                            string fname = Path.GetFileName(p);
+                            // The day's file is matched by a "[dd_MM_yyyy].csv" suffix built from the
+                            // row's own date, not the current date, so each calendar day gets one
+                            // file.
+                            if (fname.EndsWith("[" + row.Date.Date.ToString("dd_MM_yyyy") + "].csv"))
+                            {
+                                fpath = p;
+                                break;
+                            }
                         }
                     }
-                }
-                try
-                {
-                    if (fpath != "")
+                    try
                     {
-                        File.AppendAllText(fpath, row.ToString());
+                        if (fpath != "")
+                        {
+                            File.AppendAllText(fpath, row.ToString());
+                        }
+                        else
+                        {
+                            fpath = Path.Combine(logDir, "Log [" + row.Date.Date.ToString("dd_MM_yyyy") + "].csv");
+                            // Only a newly created file gets the header line; later rows are appended
+                            // without it.
+                            string content = row.GetHeader() + row.ToString();
+                            File.WriteAllText(fpath, content);
+                        }
                     }
-                    else
+                    catch
                     {
-                        fpath = Path.Combine(logDir, "Log [" + row.Date.Date.ToString("dd_MM_yyyy") + "].csv");
-                        // Only a newly created file gets the header line; later rows are appended
-                        // without it.
-                        string content = row.GetHeader() + row.ToString();
-                        File.WriteAllText(fpath, content);
                     }
-                }
-                catch
-                {
                 }
             });
         }
