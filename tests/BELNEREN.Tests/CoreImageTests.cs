@@ -433,6 +433,7 @@ namespace BELNEREN.Tests
             // A bar resting on both legs of the U crosses its notch: all corners inside, yet not contained.
             Assert.True(!u.Contains(Rect(10, 50, 90, 60)) && u.Intersect(Rect(10, 50, 90, 60)));
             Assert.True(u.Intersect(Poly(10, 50, 90, 50, 90, 60, 10, 60)));
+            Assert.True(Shape<Shp.Circle>(ComparisonMethod.GrayPoints, 40, 40, 60, 60).Intersect(Rect(0, 0, 100, 100)));
         }
 
         [Fact]

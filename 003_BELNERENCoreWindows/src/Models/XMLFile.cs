@@ -92,8 +92,9 @@ namespace BELNEREN.Core.Windows.Models
                 {
                 }
             }
-            // The file is written even when no key matched.
-            xmlDocument.Save(FileName);
+            // The file is written even when no key matched; an instance made from content has no
+            // file.
+            if (!FileName.IsEmpty()) xmlDocument.Save(FileName);
         }
         /// <summary>
         /// Searches recursively and changes memory only; call Save to persist. The return leaves

@@ -108,8 +108,9 @@ namespace BELNEREN.Core.Models.Shape
         public override bool Intersect(IShape shape)
         {
 
-            // Full containment is not treated as intersection.
+            // Containing the other shape is not treated as intersection; lying inside it is.
             if (Contains(shape)) return false;
+            if (shape.Contains(this)) return true;
 
             if (shape is Circle)
             {
