@@ -22,8 +22,8 @@ namespace Updater.Busineslogic
         public async Task<String> ReadFileContent()
         {
             string content = "";
-            Random r2 = new Random(DateTime.Now.Second);
-            HttpWebRequest myRequest = (HttpWebRequest)HttpWebRequest.Create(HttpPath + "?param=" + r2.Next(1000));
+            Random random = new Random(DateTime.Now.Second);
+            HttpWebRequest myRequest = (HttpWebRequest)HttpWebRequest.Create(HttpPath + "?param=" + random.Next(1000));
             using (HttpWebResponse response = (HttpWebResponse)myRequest.GetResponse())
             {
                 using (System.IO.Stream receiveStream = response.GetResponseStream())

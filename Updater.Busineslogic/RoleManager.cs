@@ -9,7 +9,7 @@ namespace Updater.Busineslogic
         #region Değişkenler
         private const char SPLITE_LETTER = '.';
         private const int ROLE_LENGTH = 6;
-        private const string CAST_ROLE = "0.0.0.0.0.0";
+        private const string DEFAULT_ROLE = "0.0.0.0.0.0";
         private string[] roleArray;
         #endregion
        
@@ -17,7 +17,7 @@ namespace Updater.Busineslogic
         #region Constructor
         public RoleManager()
         {
-            Role = CAST_ROLE;
+            Role = DEFAULT_ROLE;
         }
         public RoleManager(string role)
         {
@@ -35,11 +35,11 @@ namespace Updater.Busineslogic
             set { _role = value;
                 if (_role == string.Empty)
                 {
-                    _role = CAST_ROLE;
+                    _role = DEFAULT_ROLE;
                 }
                 if (spliteRole(_role).Length != ROLE_LENGTH)
                 {
-                    _role = CAST_ROLE;
+                    _role = DEFAULT_ROLE;
                 }
                 roleArray = spliteRole(Role);
             }
@@ -52,7 +52,7 @@ namespace Updater.Busineslogic
         public bool IsApplayRole(string value)
         {
             int val = asInteger(value);
-            if (Role == CAST_ROLE)
+            if (Role == DEFAULT_ROLE)
             {
                 return true;
             }

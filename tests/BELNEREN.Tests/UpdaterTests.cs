@@ -65,7 +65,7 @@ namespace BELNEREN.Tests
             return dir;
         }
 
-        [Fact] // U1: settings from the .config, messages in the language of the `tr` setting (Ar in this config)
+        [Fact] // settings from the .config, messages in the language of the `tr` setting (Ar in this config)
         public void AppManagerReadsSettingsAndGivesMessagesInConfiguredLanguage()
         {
             Assert.Equal(Language.Ar, AppManager.Language);
@@ -75,7 +75,7 @@ namespace BELNEREN.Tests
             Assert.Equal("لديك آخر اصدار.", AppManager.YouHaveLastUpdateMsg);
         }
 
-        [Fact] // U2: the update XML read over HTTP and parsed
+        [Fact] // the update XML read over HTTP and parsed
         public async Task HttpFileReaderAndXMLManagerReadTheUpdateXml()
         {
             using (var server = new UpdateServer())
@@ -88,7 +88,7 @@ namespace BELNEREN.Tests
             }
         }
 
-        [Theory] // U3: each role type, and a malformed role that falls back to "0.0.0.0.0.0" and always applies
+        [Theory] // each role type, and a malformed role that falls back to "0.0.0.0.0.0" and always applies
         [InlineData("1.3.0.0.0.0", "3", true)]
         [InlineData("1.3.0.0.0.0", "4", false)]
         [InlineData("2.1.5.0.0.0", "3", true)]
@@ -104,7 +104,7 @@ namespace BELNEREN.Tests
             Assert.Equal(applies, new RoleManager(role).IsApplayRole(version));
         }
 
-        [Fact] // U4: the package downloaded and extracted
+        [Fact] // the package downloaded and extracted
         public async Task FileDownloaderAndZipFileExtractorFetchThePackage()
         {
             string dir = TempDir();
@@ -121,7 +121,7 @@ namespace BELNEREN.Tests
             }
         }
 
-        [Fact] // U4: an entry with a rooted name is refused, not written outside the target folder
+        [Fact] // an entry with a rooted name is refused, not written outside the target folder
         public void ZipFileExtractorKeepsEntriesInsideTheTarget()
         {
             string dir = TempDir();
@@ -136,7 +136,7 @@ namespace BELNEREN.Tests
             Assert.False(File.Exists(outside));
         }
 
-        [Fact] // U1: SetSetting writes the value into the .config of the program that runs it
+        [Fact] // SetSetting writes the value into the .config of the program that runs it
         public void AppManagerSetSettingWritesTheProgramsConfig()
         {
             // The test host has no entry assembly, so a one-line program made here runs
