@@ -10,10 +10,7 @@ namespace GPIOWrapper
         GPIO_5,
         GPIO_6,
         GPIO_7,
-        GPIO_8,
-        // Names the callers use for port 8.
-        P8 = GPIO_8,
-        Bank8 = GPIO_8
+        GPIO_8
     }
     
     /// <summary>
@@ -28,10 +25,7 @@ namespace GPIOWrapper
         Bit_4,
         Bit_5,
         Bit_6,
-        Bit_7,
-        // Names the callers use: _0 to _7 and Bit0 to Bit4.
-        _0 = Bit_0, _1 = Bit_1, _2 = Bit_2, _3 = Bit_3, _4 = Bit_4, _5 = Bit_5, _6 = Bit_6, _7 = Bit_7,
-        Bit0 = Bit_0, Bit1 = Bit_1, Bit2 = Bit_2, Bit3 = Bit_3, Bit4 = Bit_4
+        Bit_7
     }
     
     /// <summary>
@@ -46,11 +40,6 @@ namespace GPIOWrapper
     public enum GPIOBitValue
     {
         LOW = 0,
-        HIGH = 1,
-        // Names the callers use: On and Set are the high level, Off and Reset the low level.
-        On = HIGH,
-        Set = HIGH,
-        Off = LOW,
-        Reset = LOW
+        HIGH = 1
     }
 }

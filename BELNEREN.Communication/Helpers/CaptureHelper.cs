@@ -46,15 +46,15 @@ namespace BELNEREN.Communication.Helpers
                 if (gpio is null) {
                     gpio = new GPIO();
 
-                    gpio.WriteBitState(GPIOPort.Bank8, GPIOBit.Bit1, GPIOBitState.Output);
-                    gpio.WriteBitState(GPIOPort.Bank8, GPIOBit.Bit2, GPIOBitState.Output);
-                    gpio.WriteBitState(GPIOPort.Bank8, GPIOBit.Bit3, GPIOBitState.Output);
-                    gpio.WriteBitState(GPIOPort.Bank8, GPIOBit.Bit4, GPIOBitState.Output);
-                    gpio.WriteBitState(GPIOPort.Bank8, GPIOBit.Bit0, GPIOBitState.Input);
+                    gpio.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_1, GPIOBitState.Output);
+                    gpio.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_2, GPIOBitState.Output);
+                    gpio.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_3, GPIOBitState.Output);
+                    gpio.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_4, GPIOBitState.Output);
+                    gpio.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_0, GPIOBitState.Input);
 
                     // Bit 0 is driven high after being made an input, so the trigger is seen as a
                     // falling edge by BitDown.
-                    gpio.WriteBitValue(GPIOPort.Bank8, GPIOBit.Bit0, GPIOBitValue.Set);
+                    gpio.WriteBitValue(GPIOPort.GPIO_8, GPIOBit.Bit_0, GPIOBitValue.HIGH);
                     gpio.BitDown += Gpio_BitDown;
                 }
 
@@ -77,7 +77,7 @@ namespace BELNEREN.Communication.Helpers
                 return;
             }
 
-            if (e.Port == GPIOPort.Bank8 && e.Bit == GPIOBit.Bit0) {
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_0) {
                 OnCapture();
             }
         }
@@ -104,11 +104,11 @@ namespace BELNEREN.Communication.Helpers
         public static void SetLights(bool isOn = false) {
             try {
                 if (gpio != null) {
-                    var gpioBitValue = isOn ? GPIOBitValue.Set : GPIOBitValue.Reset;
-                    gpio.WriteBitValue(GPIOPort.Bank8, GPIOBit.Bit1, gpioBitValue);
-                    gpio.WriteBitValue(GPIOPort.Bank8, GPIOBit.Bit2, gpioBitValue);
-                    gpio.WriteBitValue(GPIOPort.Bank8, GPIOBit.Bit3, gpioBitValue);
-                    gpio.WriteBitValue(GPIOPort.Bank8, GPIOBit.Bit4, gpioBitValue);
+                    var gpioBitValue = isOn ? GPIOBitValue.HIGH : GPIOBitValue.LOW;
+                    gpio.WriteBitValue(GPIOPort.GPIO_8, GPIOBit.Bit_1, gpioBitValue);
+                    gpio.WriteBitValue(GPIOPort.GPIO_8, GPIOBit.Bit_2, gpioBitValue);
+                    gpio.WriteBitValue(GPIOPort.GPIO_8, GPIOBit.Bit_3, gpioBitValue);
+                    gpio.WriteBitValue(GPIOPort.GPIO_8, GPIOBit.Bit_4, gpioBitValue);
                 }
             } catch (Exception ex) {
                 DebugLogHelper.LogException(ex);

@@ -23,9 +23,9 @@ namespace BELNEREN.Communication.Helpers
             // Each of the eight bank bits is made an input or an output according to the settings.
             for (int i = 0; i < 8; i++) {
                 if (CommunicationManager.Settings.CompareOverGPIOSettings.IsBitInput(i)) {
-                    GPIO.WriteBitState(GPIOPort.Bank8, (GPIOBit)i, GPIOBitState.Input);
+                    GPIO.WriteBitState(GPIOPort.GPIO_8, (GPIOBit)i, GPIOBitState.Input);
                 } else {
-                    GPIO.WriteBitState(GPIOPort.Bank8, (GPIOBit)i, GPIOBitState.Output);
+                    GPIO.WriteBitState(GPIOPort.GPIO_8, (GPIOBit)i, GPIOBitState.Output);
                 }
             }
             // Outputs are put into their inactive level at start so the controller sees no stale
@@ -119,9 +119,9 @@ namespace BELNEREN.Communication.Helpers
         private static void SetOkBit(bool v) {
             if (CommunicationManager.Settings.CompareOverGPIOSettings.IsOkBitSet) {
                 if (CommunicationManager.Settings.CompareOverGPIOSettings.ActiveOkBit) {
-                    GPIO?.WriteBitValue(GPIOPort.Bank8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.OkBit, v ? GPIOBitValue.Set : GPIOBitValue.Reset);
+                    GPIO?.WriteBitValue(GPIOPort.GPIO_8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.OkBit, v ? GPIOBitValue.HIGH : GPIOBitValue.LOW);
                 } else {
-                    GPIO?.WriteBitValue(GPIOPort.Bank8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.OkBit, v ? GPIOBitValue.Reset : GPIOBitValue.Set);
+                    GPIO?.WriteBitValue(GPIOPort.GPIO_8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.OkBit, v ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
             }
         }
@@ -132,9 +132,9 @@ namespace BELNEREN.Communication.Helpers
         private static void SetErrorBit(bool v) {
             if (CommunicationManager.Settings.CompareOverGPIOSettings.IsErrorBitSet) {
                 if (CommunicationManager.Settings.CompareOverGPIOSettings.ActiveErrorBit) {
-                    GPIO?.WriteBitValue(GPIOPort.Bank8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.ErrorBit, v ? GPIOBitValue.Set : GPIOBitValue.Reset);
+                    GPIO?.WriteBitValue(GPIOPort.GPIO_8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.ErrorBit, v ? GPIOBitValue.HIGH : GPIOBitValue.LOW);
                 } else {
-                    GPIO?.WriteBitValue(GPIOPort.Bank8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.ErrorBit, v ? GPIOBitValue.Reset : GPIOBitValue.Set);
+                    GPIO?.WriteBitValue(GPIOPort.GPIO_8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.ErrorBit, v ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
             }
         }
@@ -145,9 +145,9 @@ namespace BELNEREN.Communication.Helpers
         private static void SetBusyBit(bool v) {
             if (CommunicationManager.Settings.CompareOverGPIOSettings.IsBusyBitSet) {
                 if (CommunicationManager.Settings.CompareOverGPIOSettings.ActiveBusyBit) {
-                    GPIO?.WriteBitValue(GPIOPort.Bank8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.BusyBit, v ? GPIOBitValue.Set : GPIOBitValue.Reset);
+                    GPIO?.WriteBitValue(GPIOPort.GPIO_8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.BusyBit, v ? GPIOBitValue.HIGH : GPIOBitValue.LOW);
                 } else {
-                    GPIO?.WriteBitValue(GPIOPort.Bank8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.BusyBit, v ? GPIOBitValue.Reset : GPIOBitValue.Set);
+                    GPIO?.WriteBitValue(GPIOPort.GPIO_8, (GPIOBit)CommunicationManager.Settings.CompareOverGPIOSettings.BusyBit, v ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
             }
         }

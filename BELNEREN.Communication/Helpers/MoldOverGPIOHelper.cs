@@ -12,9 +12,9 @@ using BELNEREN.Communication.Events;
 namespace BELNEREN.Communication.Helpers
 {
     /// <summary>
-    /// Bridges the moulding machine and vision checks over port P8. Bits 0 to 3 are inputs
+    /// Bridges the moulding machine and vision checks over port GPIO_8. Bits 0 to 3 are inputs
     /// (ejectors backward, ejectors forward, mould open, robot mode) and bits 4 to 7 are outputs
-    /// (ejectors forward, mould closing, reject, alarm). Every line is active-low: Off means active
+    /// (ejectors forward, mould closing, reject, alarm). Every line is active-low: LOW means active
     /// or enabled.
     /// </summary>
     internal static class MoldOverGPIOHelper
@@ -44,34 +44,34 @@ namespace BELNEREN.Communication.Helpers
         public static bool IsRobotMode { get; private set; } = false;
 
         /// <summary>
-        /// Writing true drives the pin Off (active-low). Reading gives false when no GPIO is open,
-        /// because OG then returns On.
+        /// Writing true drives the pin LOW (active-low). Reading gives false when no GPIO is open,
+        /// because OG then returns HIGH.
         /// </summary>
         public static bool EnableEjectorsForward
         {
-            get => OG(GPIOBit._4) == GPIOBitValue.Off;
-            set => G(GPIOBit._4, value ? GPIOBitValue.Off : GPIOBitValue.On);
+            get => OG(GPIOBit.Bit_4) == GPIOBitValue.LOW;
+            set => G(GPIOBit.Bit_4, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
         }
 
         public static bool EnableMoldClosing
         {
-            get => OG(GPIOBit._5) == GPIOBitValue.Off;
-            set => G(GPIOBit._5, value ? GPIOBitValue.Off : GPIOBitValue.On);
+            get => OG(GPIOBit.Bit_5) == GPIOBitValue.LOW;
+            set => G(GPIOBit.Bit_5, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
         }
 
         public static bool EnableReject
         {
-            get => OG(GPIOBit._6) == GPIOBitValue.Off;
+            get => OG(GPIOBit.Bit_6) == GPIOBitValue.LOW;
             // When the IR LED is on bit 6, reject writes are dropped so they cannot fight the LED.
             // The getter then reads the LED's pin.
-            set { if (IRLedGPIOBit != 6) { G(GPIOBit._6, value ? GPIOBitValue.Off : GPIOBitValue.On); } }
+            set { if (IRLedGPIOBit != 6) { G(GPIOBit.Bit_6, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH); } }
         }
 
         public static bool EnableAlarm
         {
-            get => IRLedGPIOBit == 7 ? eAlarm : OG(GPIOBit._7) == GPIOBitValue.Off;
+            get => IRLedGPIOBit == 7 ? eAlarm : OG(GPIOBit.Bit_7) == GPIOBitValue.LOW;
             // The flag is always stored, but the pin is written only when bit 7 is not the IR LED.
-            set { eAlarm = value; if (IRLedGPIOBit != 7) { G(GPIOBit._7, value ? GPIOBitValue.Off : GPIOBitValue.On); } }
+            set { eAlarm = value; if (IRLedGPIOBit != 7) { G(GPIOBit.Bit_7, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH); } }
         }
 
         /// <summary>
@@ -89,11 +89,11 @@ namespace BELNEREN.Communication.Helpers
                 }
                 if (IRLedGPIOBit == 6)
                 {
-                    G(GPIOBit._6, value ? GPIOBitValue.Off : GPIOBitValue.On);
+                    G(GPIOBit.Bit_6, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
                 if (IRLedGPIOBit == 7)
                 {
-                    G(GPIOBit._7, value ? GPIOBitValue.Off : GPIOBitValue.On);
+                    G(GPIOBit.Bit_7, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
             }
         }
@@ -134,23 +134,23 @@ namespace BELNEREN.Communication.Helpers
             GPIO = new GPIO();
 
 
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._0, GPIOBitState.Input);
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._1, GPIOBitState.Input);
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._2, GPIOBitState.Input);
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._3, GPIOBitState.Input);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_0, GPIOBitState.Input);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_1, GPIOBitState.Input);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_2, GPIOBitState.Input);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_3, GPIOBitState.Input);
 
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._4, GPIOBitState.Output);
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._5, GPIOBitState.Output);
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._6, GPIOBitState.Output);
-            GPIO.WriteBitState(GPIOPort.P8, GPIOBit._7, GPIOBitState.Output);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_4, GPIOBitState.Output);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_5, GPIOBitState.Output);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_6, GPIOBitState.Output);
+            GPIO.WriteBitState(GPIOPort.GPIO_8, GPIOBit.Bit_7, GPIOBitState.Output);
 
 
             // Initial input levels are sampled before handlers attach, so edges seen later start
             // from the real state.
-            IsEjectorsBackward = IG(GPIOBit._0) == GPIOBitValue.Off;
-            IsEjectorsForward = IG(GPIOBit._1) == GPIOBitValue.Off;
-            IsMoldOpen = IG(GPIOBit._2) == GPIOBitValue.Off;
-            IsRobotMode = IG(GPIOBit._3) == GPIOBitValue.Off;
+            IsEjectorsBackward = IG(GPIOBit.Bit_0) == GPIOBitValue.LOW;
+            IsEjectorsForward = IG(GPIOBit.Bit_1) == GPIOBitValue.LOW;
+            IsMoldOpen = IG(GPIOBit.Bit_2) == GPIOBitValue.LOW;
+            IsRobotMode = IG(GPIOBit.Bit_3) == GPIOBitValue.LOW;
 
 
             // Standby leaves the press free to run (ejectors and closing enabled). Model2 starts
@@ -187,7 +187,7 @@ namespace BELNEREN.Communication.Helpers
             EnableIRLed = false;
 
 
-            // BitDown means an input went active (Off), so it sets the matching flag to true.
+            // BitDown means an input went active (LOW), so it sets the matching flag to true.
             // BitUp clears it.
             GPIO.BitDown += GPIO_BitDown;
             GPIO.BitUp += GPIO_BitUp;
@@ -209,21 +209,21 @@ namespace BELNEREN.Communication.Helpers
         #region State Events
         private static void GPIO_BitUp(object sender, GPIOEventArgs e)
         {
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._0)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_0)
             {
                 IsEjectorsBackward = false;
             }
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._1)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_1)
             {
                 IsEjectorsForward = false;
             }
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._2)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_2)
             {
                 IsMoldOpen = false;
             }
             // Leaving robot mode releases the press and clears reject, alarm and LED. MoldStep is
             // left unchanged here.
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._3)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_3)
             {
                 IsRobotMode = false;
                 if (!IsStandby)
@@ -240,21 +240,21 @@ namespace BELNEREN.Communication.Helpers
 
         private static void GPIO_BitDown(object sender, GPIOEventArgs e)
         {
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._0)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_0)
             {
                 IsEjectorsBackward = true;
             }
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._1)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_1)
             {
                 IsEjectorsForward = true;
             }
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._2)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_2)
             {
                 IsMoldOpen = true;
             }
             // Entering robot mode restores the model's resting outputs and restarts the cycle at
             // step 0.
-            if (e.Port == GPIOPort.P8 && e.Bit == GPIOBit._3)
+            if (e.Port == GPIOPort.GPIO_8 && e.Bit == GPIOBit.Bit_3)
             {
                 IsRobotMode = true;
                 if (!IsStandby)
@@ -296,18 +296,18 @@ namespace BELNEREN.Communication.Helpers
             {
                 return 0;
             }
-            byte inputData = GPIO.ReadPortInputValue(GPIOPort.P8);
-            byte outputData = GPIO.ReadPortOutputValue(GPIOPort.P8);
+            byte inputData = GPIO.ReadPortInputValue(GPIOPort.GPIO_8);
+            byte outputData = GPIO.ReadPortOutputValue(GPIOPort.GPIO_8);
             return (byte)((byte)(inputData & 0b00001111) | (byte)(outputData & 0b11110000));
         }
         /// <summary>
-        /// With no GPIO, reads return On, which counts as inactive for inputs and disabled for
+        /// With no GPIO, reads return HIGH, which counts as inactive for inputs and disabled for
         /// outputs.
         /// </summary>
-        private static GPIOBitValue IG(GPIOBit gPIOBit) => GPIO?.ReadBitInputValue(GPIOPort.P8, gPIOBit) ?? GPIOBitValue.On;
-        private static GPIOBitValue OG(GPIOBit gPIOBit) => GPIO?.ReadBitOutputValue(GPIOPort.P8, gPIOBit) ?? GPIOBitValue.On;
-        private static void G(GPIOBit gPIOBit, GPIOBitValue gPIOBitValue) => GPIO?.WriteBitValue(GPIOPort.P8, gPIOBit, gPIOBitValue);
-        private static bool IsOutput(GPIOBit gPIOBit) => GPIO?.ReadBitState(GPIOPort.P8, gPIOBit) == GPIOBitState.Output;
+        private static GPIOBitValue IG(GPIOBit gPIOBit) => GPIO?.ReadBitInputValue(GPIOPort.GPIO_8, gPIOBit) ?? GPIOBitValue.HIGH;
+        private static GPIOBitValue OG(GPIOBit gPIOBit) => GPIO?.ReadBitOutputValue(GPIOPort.GPIO_8, gPIOBit) ?? GPIOBitValue.HIGH;
+        private static void G(GPIOBit gPIOBit, GPIOBitValue gPIOBitValue) => GPIO?.WriteBitValue(GPIOPort.GPIO_8, gPIOBit, gPIOBitValue);
+        private static bool IsOutput(GPIOBit gPIOBit) => GPIO?.ReadBitState(GPIOPort.GPIO_8, gPIOBit) == GPIOBitState.Output;
         #endregion
         #region Stop
         /// <summary>
@@ -802,7 +802,7 @@ namespace BELNEREN.Communication.Helpers
         #region Settings
         /// <summary>
         /// Only bits configured as outputs can be toggled. The value written is the opposite of the
-        /// current one (On becomes Off, Off becomes On), and input bits are ignored. The int index
+        /// current one (HIGH becomes LOW, LOW becomes HIGH), and input bits are ignored. The int index
         /// is cast straight to GPIOBit.
         /// </summary>
         internal static void SendToggleStatusData(int bitIndex, bool isCurrentStatusOn)
@@ -810,7 +810,7 @@ namespace BELNEREN.Communication.Helpers
             GPIOBit bit = (GPIOBit)bitIndex;
             if (IsOutput(bit))
             {
-                G(bit, isCurrentStatusOn ? GPIOBitValue.Off : GPIOBitValue.On);
+                G(bit, isCurrentStatusOn ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 MoldStatusAction();
             }
         }

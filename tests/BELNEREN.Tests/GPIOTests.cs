@@ -8,7 +8,7 @@ using Xunit;
 namespace BELNEREN.Tests
 {
     /// <summary>
-    /// G1 on the Fintek stand-in: the test plays the machine by writing the pin-status register of port GPIO_1
+    /// The GPIO on the Fintek stand-in: the test plays the machine by writing the pin-status register of port GPIO_1
     /// (a port no other part's tests use).
     /// </summary>
     public class GPIOTests
