@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BELNEREN.Tests
 {
-    /// <summary>D1 (SVM) and D2 (ANN): train on labelled vectors, save the model, load it back and score vectors.</summary>
+    /// <summary>SVM and ANN: train on labelled vectors, save the model, load it back and score vectors.</summary>
     public class DeepLearningTests
     {
         static DeepLearningTests()
