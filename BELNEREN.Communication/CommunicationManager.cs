@@ -210,7 +210,7 @@ namespace BELNEREN.Communication
 			// Error code 1 is reported when a trigger arrives while busy.
 			if (IsBusy)
 			{
-				ProfinetOverSerialPortHelper.SetError(1, true);
+				ProfinetOverSerialPortHelper.SetError(ProfinetOverSerialPortHelper.ERROR_BUSY, true);
 				return;
 			}
 			var programTrigger = e.ProfiNetData.GetValue(ProfiNetInputBytes.Program);
@@ -220,11 +220,11 @@ namespace BELNEREN.Communication
 			if (string.IsNullOrEmpty(fileName))
 			{
 				ProfinetOverSerialPortHelper.SetProgram(programTrigger, false);
-				ProfinetOverSerialPortHelper.SetError(7, true);
+				ProfinetOverSerialPortHelper.SetError(ProfinetOverSerialPortHelper.ERROR_INVALID_PROGRAM, true);
 				return;
 			}
 			ProfinetOverSerialPortHelper.SetProgram(programTrigger, false);
-			ProfinetOverSerialPortHelper.SetError(0, false);
+			ProfinetOverSerialPortHelper.SetError(ProfinetOverSerialPortHelper.ERROR_NON, false);
 			var path = WorkingFileHelper.FilePath;
 			// File names are compared case-insensitively; a different or absent working file is
 			// opened first and the compare trigger in the same frame is ignored.
@@ -245,7 +245,7 @@ namespace BELNEREN.Communication
 				var lookUp = Session.Content.ComparisonRoles.FirstOrDefault(x => x.Number == lookUpRoleNumber.GetValueOrDefault());
 				if (lookUp == null)
 				{
-					ProfinetOverSerialPortHelper.SetError(15, true);
+					ProfinetOverSerialPortHelper.SetError(ProfinetOverSerialPortHelper.ERROR_INVALID_ROLE, true);
 					return;
 				}
 				OnCommunicationHandler(new CommunicationEventArgs(CommunicationEventType.CompareRole) { Role = lookUp });
@@ -348,7 +348,7 @@ namespace BELNEREN.Communication
 				}
 				if (Settings.CommunicationMethod == Enums.BELNERENCommunicationMethod.ProfinetOverSerialPort)
 				{
-					ProfinetOverSerialPortHelper.SetError(0, false);
+					ProfinetOverSerialPortHelper.SetError(ProfinetOverSerialPortHelper.ERROR_NON, false);
 					if (comparisonResult.IsError)
 					{
 						ProfinetOverSerialPortHelper.SetErrorComparison(false);

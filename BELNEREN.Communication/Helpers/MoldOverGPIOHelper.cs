@@ -45,33 +45,33 @@ namespace BELNEREN.Communication.Helpers
 
         /// <summary>
         /// Writing true drives the pin LOW (active-low). Reading gives false when no GPIO is open,
-        /// because OG then returns HIGH.
+        /// because ReadOutput then returns HIGH.
         /// </summary>
         public static bool EnableEjectorsForward
         {
-            get => OG(GPIOBit.Bit_4) == GPIOBitValue.LOW;
-            set => G(GPIOBit.Bit_4, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
+            get => ReadOutput(GPIOBit.Bit_4) == GPIOBitValue.LOW;
+            set => WriteOutput(GPIOBit.Bit_4, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
         }
 
         public static bool EnableMoldClosing
         {
-            get => OG(GPIOBit.Bit_5) == GPIOBitValue.LOW;
-            set => G(GPIOBit.Bit_5, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
+            get => ReadOutput(GPIOBit.Bit_5) == GPIOBitValue.LOW;
+            set => WriteOutput(GPIOBit.Bit_5, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
         }
 
         public static bool EnableReject
         {
-            get => OG(GPIOBit.Bit_6) == GPIOBitValue.LOW;
+            get => ReadOutput(GPIOBit.Bit_6) == GPIOBitValue.LOW;
             // When the IR LED is on bit 6, reject writes are dropped so they cannot fight the LED.
             // The getter then reads the LED's pin.
-            set { if (IRLedGPIOBit != 6) { G(GPIOBit.Bit_6, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH); } }
+            set { if (IRLedGPIOBit != 6) { WriteOutput(GPIOBit.Bit_6, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH); } }
         }
 
         public static bool EnableAlarm
         {
-            get => IRLedGPIOBit == 7 ? eAlarm : OG(GPIOBit.Bit_7) == GPIOBitValue.LOW;
+            get => IRLedGPIOBit == 7 ? eAlarm : ReadOutput(GPIOBit.Bit_7) == GPIOBitValue.LOW;
             // The flag is always stored, but the pin is written only when bit 7 is not the IR LED.
-            set { eAlarm = value; if (IRLedGPIOBit != 7) { G(GPIOBit.Bit_7, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH); } }
+            set { eAlarm = value; if (IRLedGPIOBit != 7) { WriteOutput(GPIOBit.Bit_7, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH); } }
         }
 
         /// <summary>
@@ -89,11 +89,11 @@ namespace BELNEREN.Communication.Helpers
                 }
                 if (IRLedGPIOBit == 6)
                 {
-                    G(GPIOBit.Bit_6, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
+                    WriteOutput(GPIOBit.Bit_6, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
                 if (IRLedGPIOBit == 7)
                 {
-                    G(GPIOBit.Bit_7, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
+                    WriteOutput(GPIOBit.Bit_7, value ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 }
             }
         }
@@ -147,10 +147,10 @@ namespace BELNEREN.Communication.Helpers
 
             // Initial input levels are sampled before handlers attach, so edges seen later start
             // from the real state.
-            IsEjectorsBackward = IG(GPIOBit.Bit_0) == GPIOBitValue.LOW;
-            IsEjectorsForward = IG(GPIOBit.Bit_1) == GPIOBitValue.LOW;
-            IsMoldOpen = IG(GPIOBit.Bit_2) == GPIOBitValue.LOW;
-            IsRobotMode = IG(GPIOBit.Bit_3) == GPIOBitValue.LOW;
+            IsEjectorsBackward = ReadInput(GPIOBit.Bit_0) == GPIOBitValue.LOW;
+            IsEjectorsForward = ReadInput(GPIOBit.Bit_1) == GPIOBitValue.LOW;
+            IsMoldOpen = ReadInput(GPIOBit.Bit_2) == GPIOBitValue.LOW;
+            IsRobotMode = ReadInput(GPIOBit.Bit_3) == GPIOBitValue.LOW;
 
 
             // Standby leaves the press free to run (ejectors and closing enabled). Model2 starts
@@ -290,7 +290,7 @@ namespace BELNEREN.Communication.Helpers
         /// outputs. For example, inputs 0b0101 and outputs 0b1010xxxx give 0b10100101. Returns 0
         /// with no GPIO.
         /// </summary>
-        private static byte G()
+        private static byte ReadGPIOState()
         {
             if (GPIO == null)
             {
@@ -298,15 +298,15 @@ namespace BELNEREN.Communication.Helpers
             }
             byte inputData = GPIO.ReadPortInputValue(GPIOPort.GPIO_8);
             byte outputData = GPIO.ReadPortOutputValue(GPIOPort.GPIO_8);
-            return (byte)((byte)(inputData & 0b00001111) | (byte)(outputData & 0b11110000));
+            return (byte)((inputData & 0b00001111) | (outputData & 0b11110000));
         }
         /// <summary>
         /// With no GPIO, reads return HIGH, which counts as inactive for inputs and disabled for
         /// outputs.
         /// </summary>
-        private static GPIOBitValue IG(GPIOBit gPIOBit) => GPIO?.ReadBitInputValue(GPIOPort.GPIO_8, gPIOBit) ?? GPIOBitValue.HIGH;
-        private static GPIOBitValue OG(GPIOBit gPIOBit) => GPIO?.ReadBitOutputValue(GPIOPort.GPIO_8, gPIOBit) ?? GPIOBitValue.HIGH;
-        private static void G(GPIOBit gPIOBit, GPIOBitValue gPIOBitValue) => GPIO?.WriteBitValue(GPIOPort.GPIO_8, gPIOBit, gPIOBitValue);
+        private static GPIOBitValue ReadInput(GPIOBit gPIOBit) => GPIO?.ReadBitInputValue(GPIOPort.GPIO_8, gPIOBit) ?? GPIOBitValue.HIGH;
+        private static GPIOBitValue ReadOutput(GPIOBit gPIOBit) => GPIO?.ReadBitOutputValue(GPIOPort.GPIO_8, gPIOBit) ?? GPIOBitValue.HIGH;
+        private static void WriteOutput(GPIOBit gPIOBit, GPIOBitValue gPIOBitValue) => GPIO?.WriteBitValue(GPIOPort.GPIO_8, gPIOBit, gPIOBitValue);
         private static bool IsOutput(GPIOBit gPIOBit) => GPIO?.ReadBitState(GPIOPort.GPIO_8, gPIOBit) == GPIOBitState.Output;
         #endregion
         #region Stop
@@ -366,7 +366,7 @@ namespace BELNEREN.Communication.Helpers
                     MaintenanceMode = IsMaintenanceMode,
                     Alarm = EnableAlarm,
 
-                    GPIOState = G(),
+                    GPIOState = ReadGPIOState(),
 
                     MoldStep = MoldStep,
                     PassCount = PassCount,
@@ -810,7 +810,7 @@ namespace BELNEREN.Communication.Helpers
             GPIOBit bit = (GPIOBit)bitIndex;
             if (IsOutput(bit))
             {
-                G(bit, isCurrentStatusOn ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
+                WriteOutput(bit, isCurrentStatusOn ? GPIOBitValue.LOW : GPIOBitValue.HIGH);
                 MoldStatusAction();
             }
         }

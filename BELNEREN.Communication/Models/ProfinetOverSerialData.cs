@@ -37,7 +37,7 @@ namespace BELNEREN.Communication.Models
             }
 
             // The shapes area starts on the last output enum byte and extends it by
-            // ShapesBytesCount-1 bytes; with 16 shapes bytes and 3 enum members there are 18
+            // ShapesBytesCount-1 bytes; with 16 shapes bytes and 5 enum members there are 20
             // output bytes. Zero or one adds nothing.
             for (int i = 1; i < ShapesBytesCount; i++) {
                 outputs.Add(0);

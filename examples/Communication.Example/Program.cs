@@ -21,7 +21,7 @@ namespace Communication.Example
     /// sides: the machine, by writing the input pins of GPIO port 8, and the vision side, by answering every
     /// CompareRole with Send(ComparisonSendData) and Free(); role 1 passes, role 2 fails. It prints the events
     /// and the port's outputs. Settings go through AppSettingsHelper (Settings.set in the working directory).
-    /// Then it starts the serial text link (M1) and the Profinet-over-serial link (M2) and shows what Send writes.
+    /// Then it starts the serial text link and the Profinet-over-serial link and shows what Send writes.
     /// Usage: mono Communication.Example.exe                        (serial links on a port that does not exist)
     ///        LD_PRELOAD=$PWD/libptyshim.so mono Communication.Example.exe STATION-PTY PEER-PTY
     ///        (a socat pty pair; the example reads the peer end and prints what arrives)
@@ -103,7 +103,7 @@ namespace Communication.Example
             }
             // Mono never raises SerialPort.DataReceived, so requests from the peer (T1, Open:..., [Control, Program]) are not received here.
 
-            Console.WriteLine("== Serial text link (M1)");
+            Console.WriteLine("== Serial text link");
             AppSettingsHelper.Set(SettingOption.BELNERENCommunicationMethods, new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.SerialPort }.ToJson());
             if (Started())
             {
@@ -114,7 +114,7 @@ namespace Communication.Example
             }
             CommunicationManager.Stop();
 
-            Console.WriteLine("== Profinet over serial (M2), 2 shape bytes");
+            Console.WriteLine("== Profinet over serial, 2 shape bytes");
             var profinet = new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.ProfinetOverSerialPort };
             profinet.ProfinetOverSerialPortSettings.ShapesBytesCount = 2;
             AppSettingsHelper.Set(SettingOption.BELNERENCommunicationMethods, profinet.ToJson());

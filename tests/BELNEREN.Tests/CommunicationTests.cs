@@ -18,7 +18,7 @@ using CoreSession = BELNEREN.Core.Session.Session;
 namespace BELNEREN.Tests
 {
     /// <summary>
-    /// M1-M5 through CommunicationManager. The GPIO links run on the Fintek stand-in: the test plays the machine
+    /// The serial, Profinet-over-serial, mould, compare and capture links through CommunicationManager. The GPIO links run on the Fintek stand-in: the test plays the machine
     /// through port 8's pin-status register and the vision side by answering CompareRole with Send and Free.
     /// Every test stores the settings it uses first (Settings.set is shared by the whole test run).
     /// </summary>
@@ -100,7 +100,7 @@ namespace BELNEREN.Tests
         int[] ComparedRoles() => events.Where(x => x.Type == CommunicationEventType.CompareRole).Select(x => x.Role.Number).ToArray();
 
         [Fact]
-        public void M3MouldCycleChecksMouldAndPartAndRejectsAFailedPart()
+        public void MouldCycleChecksMouldAndPartAndRejectsAFailedPart()
         {
             Store(new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO });
             verdicts[1] = true;
@@ -128,7 +128,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M3AMouldRoleMissingFromTheProjectGivesTheMouldErrorAndTheLinkGoesOn()
+        public void MouldRoleMissingFromTheProjectGivesTheMouldErrorAndTheLinkGoesOn()
         {
             var settings = new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO };
             settings.MoldOverGPIOSettings.Model = MoldModel.Model3;
@@ -145,7 +145,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M3StopAndStartWhileTheMouldCheckWaitsStartsTheCycleAgain()
+        public void MouldStopAndStartWhileTheMouldCheckWaitsStartsTheCycleAgain()
         {
             Store(new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO });
             Pins(0b0101);
@@ -160,7 +160,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M3StandbyFreezesTheCycleAndMaintenanceLightsTheIRLed()
+        public void MouldStandbyFreezesTheCycleAndMaintenanceLightsTheIRLed()
         {
             Store(new BELNERENCommunicationMethodsSettings { CommunicationMethod = BELNERENCommunicationMethod.MoldOverGPIO });
             Pins(0b0101);
@@ -179,7 +179,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M4CompareTriggerStartsItsRoleAndOkErrorBusyFollowSendAndFree()
+        public void CompareTriggerStartsItsRoleAndOkErrorBusyFollowSendAndFree()
         {
             Store(CompareSettings());
             verdicts[1] = true;
@@ -202,7 +202,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M4WhileBusyATriggerIsDroppedAndAnUnknownRoleIsAnsweredWithError()
+        public void CompareWhileBusyATriggerIsDroppedAndAnUnknownRoleIsAnsweredWithError()
         {
             Store(CompareSettings());
             Pins(0b0111);
@@ -221,7 +221,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M4ASubscriberThatThrowsLeavesTheLinkFree()
+        public void CompareSubscriberThatThrowsLeavesTheLinkFree()
         {
             Store(CompareSettings());
             EventHandler<CommunicationEventArgs> fails = (s, e) => throw new InvalidOperationException("subscriber failed");
@@ -242,7 +242,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void M5CaptureEdgeRaisesCaptureAndSendSwitchesTheLights()
+        public void CaptureEdgeRaisesCaptureAndSendSwitchesTheLights()
         {
             VersionHelper.Version = VersionType.CapturingProgram;
             Pins(0b0001);
@@ -263,7 +263,7 @@ namespace BELNEREN.Tests
         [Theory]
         [InlineData(BELNERENCommunicationMethod.SerialPort)]
         [InlineData(BELNERENCommunicationMethod.ProfinetOverSerialPort)]
-        public void M1M2StartOnAMissingPortReturnsFalseAndLogs(BELNERENCommunicationMethod method)
+        public void SerialStartOnAMissingPortReturnsFalseAndLogs(BELNERENCommunicationMethod method)
         {
             Store(new BELNERENCommunicationMethodsSettings { CommunicationMethod = method });
             AppSettingsHelper.Set(SettingOption.SerialPortSettings, new SerialPortSettings { PortName = "/dev/ttyBELNEREN-none" }.ToJson());
