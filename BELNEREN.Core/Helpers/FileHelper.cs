@@ -194,8 +194,7 @@ namespace BELNEREN.Core.Helpers
 
                 FileInfo fi = new FileInfo(filePath);
 
-                long fileLength = fi.Length;
-                return fileLength;
+                return fi.Length;
             }
             catch
             {
@@ -230,9 +229,7 @@ namespace BELNEREN.Core.Helpers
 
             var fileName = Guid.NewGuid().ToString() + extention;
 
-            var filePath = Path.Combine(fullDir, fileName);
-
-            return filePath;
+            return Path.Combine(fullDir, fileName);
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace BELNEREN.Core.Helpers
                                     using (VectorOfVectorOfDMatch matches = new VectorOfVectorOfDMatch())
                                     {
                                         int maxIn = System.Math.Min(cd.MKeyPointsCount, rd.MKeyPointsCount);
-                                        int nonNull = 0;
+                                        int goodMatches = 0;
 
                                         matcher.KnnMatch(rdmat, matches, 2, null);
 
@@ -121,13 +121,13 @@ namespace BELNEREN.Core.Helpers
                                             // Ratio test: a match counts only when its best
                                             // distance is below 0.6 of the second-best distance.
                                             if (mats[0].Distance < 0.6 * mats[1].Distance)
-                                                nonNull++;
+                                                goodMatches++;
                                         }
 
                                         // The score is good matches as a percentage of the smaller
                                         // key point count, capped at 100. Example: 30 good matches
                                         // with counts of 200 and 50 gives 30 * 100 / 50 = 60.
-                                        scores.Add(new KeyValuePair<int, float>(item.Key, System.Math.Min(100.0f, nonNull * 100.0f / maxIn)));
+                                        scores.Add(new KeyValuePair<int, float>(item.Key, System.Math.Min(100.0f, goodMatches * 100.0f / maxIn)));
                                     }
                                 }
                             }

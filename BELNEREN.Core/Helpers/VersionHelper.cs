@@ -70,8 +70,7 @@ namespace BELNEREN.Core.Helpers
                     // The version is read from the updater's config next to the executable; any
                     // failure gives an empty string.
                     var configFile = new XMLFile(Path.Combine(Application.StartupPath, "Updater", "SoftwareUpdater.exe.config"));
-                    var localVersion = configFile.GetValue("local_version");
-                    return localVersion;
+                    return configFile.GetValue("local_version");
                 }
                 catch
                 {

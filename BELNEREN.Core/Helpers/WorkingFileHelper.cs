@@ -121,9 +121,9 @@ namespace BELNEREN.Core.Helpers
                 {
                     return false;
                 }
-                string _1Md5 = FilePath?.FileMD5();
-                string _2Md5 = VersionHelper.WorkingFilePath?.FileMD5();
-                if (!_1Md5.Equals(_2Md5))
+                string openedFileMd5 = FilePath?.FileMD5();
+                string workingFileMd5 = VersionHelper.WorkingFilePath?.FileMD5();
+                if (!openedFileMd5.Equals(workingFileMd5))
                 {
                     return true;
                 }

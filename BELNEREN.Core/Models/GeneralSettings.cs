@@ -1,4 +1,5 @@
 using BELNEREN.Core.Enums;
+using BELNEREN.Core.Factories;
 
 namespace BELNEREN.Core.Models
 {
@@ -76,7 +77,7 @@ namespace BELNEREN.Core.Models
         /// <summary>
         /// ID of the interface language (LanguagesFactory); 1 is Turkish.
         /// </summary>
-        public int LanguageID { get; set; } = 1;
+        public int LanguageID { get; set; } = LanguagesFactory.DEFAULT_LANGUAGE_ID;
 
         public bool PlaySound { get; set; } = true;
 

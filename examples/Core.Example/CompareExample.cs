@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 namespace Core.Example
 {
     /// <summary>
-    /// Compares a captured picture with a reference through a scene holding one rectangle shape (jobs C2, C4):
+    /// Compares a captured picture with a reference through a scene holding one rectangle shape:
     ///   mono Core.Example.exe reference.png captured.png [result.png]
     ///   mono Core.Example.exe --make-pictures reference.png captured.png   (writes a pair to try: a QR code, and a defect in the capture)
     /// Prints the shape's verdict, rate and the barcodes read in it, and writes the capture with the drawn result.

@@ -3,7 +3,7 @@ using System;
 namespace Core.Example
 {
     /// <summary>
-    /// Runs BELNEREN.Core's jobs one after the other, each in its own file:
+    /// Runs the BELNEREN.Core examples one after the other, each in its own file:
     ///   mono Core.Example.exe [image file [captured image file [result image file]]]
     /// Files (Settings.set, WorkingDirectory, Projects, Lang, DebugLog, Logs) are read and written in the
     /// current directory, as the program that used Core did.

@@ -17,8 +17,7 @@ using System.Threading;
 namespace Core.Example
 {
     /// <summary>
-    /// Settings, project file, session, logs, translation and the services whose hosts are missing here
-    /// (jobs C8, C9, C11).
+    /// Settings, project file, session, logs, translation and the services whose hosts are missing here.
     /// </summary>
     static class SettingsExample
     {

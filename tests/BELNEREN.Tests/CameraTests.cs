@@ -15,7 +15,7 @@ using IImage = BELNEREN.Core.Interfaces.IImage;
 namespace BELNEREN.Tests
 {
     /// <summary>
-    /// C7 cameras (CameraCapture over Virtual, Normal, uEye and Canon; VirtualCameraCaptureController) and C10 video
+    /// Cameras (CameraCapture over Virtual, Normal, uEye and Canon; VirtualCameraCaptureController) and video
     /// recording (VideoRecordHelper). The controller keeps its video in a static, so these run one at a time.
     /// </summary>
     [Collection("VirtualCamera")]

@@ -24,7 +24,7 @@ using Shp = BELNEREN.Core.Models.Shape;
 
 namespace BELNEREN.Tests
 {
-    /// <summary>Core image jobs C1-C6 on pictures made here: images, scene comparison, link/auto-contrast/rotation, barcodes, reference selection, shape editing.</summary>
+    /// <summary>Core image tests on pictures made here: images, scene comparison, link/auto-contrast/rotation, barcodes, reference selection, shape editing.</summary>
     [Collection("Core settings")]
     public class CoreImageTests
     {
@@ -90,9 +90,9 @@ namespace BELNEREN.Tests
         #endregion
 
         [Fact]
-        public void C1_ImagesFromFileBytesAndBitmap_AndTheirOperations()
+        public void ImagesFromFileBytesAndBitmap_AndTheirOperations()
         {
-            string file = Path.Combine(Path.GetTempPath(), "belneren-core-c1.png");
+            string file = Path.Combine(Path.GetTempPath(), "belneren-core-image.png");
             using (var bmp = Picture()) bmp.Save(file);
             using (var fromFile = new CImage(file, 255))
             using (var bmp = new Bitmap(file))
@@ -163,7 +163,7 @@ namespace BELNEREN.Tests
 
         [Theory]
         [MemberData(nameof(Methods))]
-        public void C2_SameCapturePasses_DefectFailsOnlyItsShape(ComparisonMethod method)
+        public void SameCapturePasses_DefectFailsOnlyItsShape(ComparisonMethod method)
         {
             var scene = Scene(method);
             var same = Compare(scene, Img(Picture()));
@@ -180,7 +180,7 @@ namespace BELNEREN.Tests
         [InlineData(OperationUnion.AND, false)]
         [InlineData(OperationUnion.OR, true)]
         [InlineData(OperationUnion.XOR, true)]
-        public void C2_RoleVerdictThroughItsOperations(OperationUnion union, bool expected)
+        public void RoleVerdictThroughItsOperations(OperationUnion union, bool expected)
         {
             var scene = Scene(ComparisonMethod.GrayPoints);
             var results = Compare(scene, Img(Picture(draw: Defect)));
@@ -196,13 +196,13 @@ namespace BELNEREN.Tests
             Assert.True(circle.Execute(results.Values.ToList()));
         }
 
-        /// <summary>SVM/ANN models trained by 004 on good and defective regions, then used by EdgeDLComparer and PerceptualDLComparer.
-        /// (004's ANN, 1024 inputs and 2048 hidden nodes, does not learn the edge pictures from a dozen samples, so the edge case runs with the SVM.)</summary>
+        /// <summary>SVM/ANN models trained by BELNEREN.DeepLearning on good and defective regions, then used by EdgeDLComparer and PerceptualDLComparer.
+        /// (Its ANN, 1024 inputs and 2048 hidden nodes, does not learn the edge pictures from a dozen samples, so the edge case runs with the SVM.)</summary>
         [Theory]
         [InlineData(false, false)]
         [InlineData(true, false)]
         [InlineData(true, true)]
-        public void C2_DeepLearningComparersJudgeWithTrainedModels(bool perceptual, bool isAnn)
+        public void DeepLearningComparersJudgeWithTrainedModels(bool perceptual, bool isAnn)
         {
             BELNEREN.DeepLearning.Config.TrainingDataDirectory = Path.Combine(Path.GetTempPath(), "belneren-core-dl");
             var shape = Shape<Shp.Rectangle>(ComparisonMethod.EdgePoints, 20, 20, 150, 150);
@@ -234,7 +234,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void C2_BarcodeComparerChecksTheReadValue()
+        public void BarcodeComparerChecksTheReadValue()
         {
             var shape = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 20, 20, 150, 150);
             var setting = shape.ComparisonSettings.Settings[0];
@@ -262,7 +262,7 @@ namespace BELNEREN.Tests
         };
 
         [Fact]
-        public void C2_AntiCorrelatedCaptureDiffersEverywhere()
+        public void AntiCorrelatedCaptureDiffersEverywhere()
         {
             int Rate(ComparisonMethod method, Bitmap reference, Bitmap captured)
             {
@@ -279,7 +279,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void C3_LinkShapeFollowsAShiftedCapture()
+        public void LinkShapeFollowsAShiftedCapture()
         {
             var scene = new CameraScene("scene", 1, Img(Picture()));
             var link = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 40, 40, 100, 100);
@@ -301,7 +301,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void C3_AutoContrastBringsADarkerCaptureBack()
+        public void AutoContrastBringsADarkerCaptureBack()
         {
             var scene = Scene(ComparisonMethod.ColorPoints);
             var region = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 200, 170, 300, 230);
@@ -319,7 +319,7 @@ namespace BELNEREN.Tests
         [Theory]
         [InlineData(1.5)]
         [InlineData(-1.5)]
-        public void C3_RotationLineCorrectsARotatedCapture(double angle)
+        public void RotationLineCorrectsARotatedCapture(double angle)
         {
             var scene = new CameraScene("scene", 1, Img(Picture()));
             var start = Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, 40, 100, 70, 130);
@@ -341,7 +341,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void C4_ScanBarcodesReadsTheCodeInAShape()
+        public void ScanBarcodesReadsTheCodeInAShape()
         {
             var scene = Scene(ComparisonMethod.GrayPoints);
             var done = new TaskCompletionSource<bool>();
@@ -355,7 +355,7 @@ namespace BELNEREN.Tests
         [Theory]
         [InlineData(ReferanceSelectionMethod.ByBrightness)]
         [InlineData(ReferanceSelectionMethod.ByFeatures)]
-        public void C5_ReferenceSelectionPicksTheClosestAlternate(ReferanceSelectionMethod method)
+        public void ReferenceSelectionPicksTheClosestAlternate(ReferanceSelectionMethod method)
         {
             GeneralSettingsHelper.GeneralSettings.ReferanceSelectionMethod = method;
             bool byBrightness = method == ReferanceSelectionMethod.ByBrightness;
@@ -374,7 +374,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void C6_ShapeEditingCallsOfTheUi()
+        public void ShapeEditingCallsOfTheUi()
         {
             var r = new Shp.Rectangle();
             Assert.True(r.AddPointFromGUI(new CPoint(10, 10)));
@@ -421,7 +421,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void C6_IntersectFindsOverlapsWithNoCornerInside()
+        public void IntersectFindsOverlapsWithNoCornerInside()
         {
             Shp.Rectangle Rect(params int[] xy) => Shape<Shp.Rectangle>(ComparisonMethod.GrayPoints, xy);
             Shp.Polygon Poly(params int[] xy) => Shape<Shp.Polygon>(ComparisonMethod.GrayPoints, xy);

@@ -32,7 +32,7 @@ namespace BELNEREN.Tests
     }
 
     /// <summary>
-    /// C8 and C9 through Core's own code. Each test runs in a new empty folder made the current directory, as on a
+    /// Settings, project files, logs and translation through Core's own code. Each test runs in a new empty folder made the current directory, as on a
     /// new machine, with the settings read anew (as at the program's next start); the folder, the settings and the
     /// opened file of the rest of the test run are put back afterwards.
     /// </summary>

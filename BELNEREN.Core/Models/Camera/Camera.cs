@@ -57,7 +57,7 @@ namespace BELNEREN.Core.Models.Camera
                 Name = Name,
                 Number = Number,
                 Resolution = Resolution,
-                Scenes = Scenes.Select(x => x.Clone()).Cast<CameraScene>().ToList(),
+                Scenes = Scenes.Select(x => x.Clone()).ToList(),
                 SerialNumber = SerialNumber,
                 Sharpness = Sharpness
             };

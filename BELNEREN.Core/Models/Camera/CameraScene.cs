@@ -36,9 +36,9 @@ namespace BELNEREN.Core.Models.Camera
             // ImageData.
             if (defaultImage == null || defaultImage.IsEmpty)
             {
-                CImage oldDefaultImage = new CImage(100, 100, 255);
-                oldDefaultImage.SetZero();
-                Image = oldDefaultImage;
+                CImage blankImage = new CImage(100, 100, 255);
+                blankImage.SetZero();
+                Image = blankImage;
             }
             else
                 Image = defaultImage;
@@ -601,22 +601,22 @@ namespace BELNEREN.Core.Models.Camera
 
         public CameraScene Clone()
         {
-            CameraScene nCM = new CameraScene() { Name = Name, Number = Number };
-            nCM.AlternativeImagesData = AlternativeImagesData?.Select(x => x.Clone()).ToList();
-            nCM.ImageData = ImageData?.Clone();
+            CameraScene clone = new CameraScene() { Name = Name, Number = Number };
+            clone.AlternativeImagesData = AlternativeImagesData?.Select(x => x.Clone()).ToList();
+            clone.ImageData = ImageData?.Clone();
             // The ID is copied, so the clone has the same identity as this scene.
-            nCM.ID = ID;
+            clone.ID = ID;
 
-            nCM.RotationLine = RotationLine?.Clone();
-            nCM.Circles = Circles?.Select(x => x.Clone()).Cast<Circle>().ToList();
-            nCM.Polygons = Polygons?.Select(x => x.Clone()).Cast<Polygon>().ToList();
-            nCM.Rectangles = Rectangles?.Select(x => x.Clone()).Cast<Rectangle>().ToList();
+            clone.RotationLine = RotationLine?.Clone();
+            clone.Circles = Circles?.Select(x => x.Clone()).Cast<Circle>().ToList();
+            clone.Polygons = Polygons?.Select(x => x.Clone()).Cast<Polygon>().ToList();
+            clone.Rectangles = Rectangles?.Select(x => x.Clone()).Cast<Rectangle>().ToList();
 
-            nCM.AutoContrastCircles = AutoContrastCircles?.Select(x => x.Clone()).Cast<Circle>().ToList();
-            nCM.AutoContrastPolygons = AutoContrastPolygons?.Select(x => x.Clone()).Cast<Polygon>().ToList();
-            nCM.AutoContrastRectangles = AutoContrastRectangles?.Select(x => x.Clone()).Cast<Rectangle>().ToList();
+            clone.AutoContrastCircles = AutoContrastCircles?.Select(x => x.Clone()).Cast<Circle>().ToList();
+            clone.AutoContrastPolygons = AutoContrastPolygons?.Select(x => x.Clone()).Cast<Polygon>().ToList();
+            clone.AutoContrastRectangles = AutoContrastRectangles?.Select(x => x.Clone()).Cast<Rectangle>().ToList();
 
-            return nCM;
+            return clone;
         }
 
         /// <summary>

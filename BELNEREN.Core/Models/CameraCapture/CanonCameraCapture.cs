@@ -507,7 +507,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                     // These two device error codes are treated as transient and retried every 100
                     // ms, up to 35 attempts (about 3.5 s). Any other error is logged once, with no
                     // retry.
-                    if (((uint)exc.ErrorCode) == 0x0000_2019 || ((uint)exc.ErrorCode) == 0x8007_00AA)
+                    if (exc.ErrorCode == 0x0000_2019 || exc.ErrorCode == 0x8007_00AA)
                     {
                         Thread.Sleep(100);
                         shouldRepeat = true;
@@ -544,7 +544,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 }
                 catch (DeviceException exc)
                 {
-                    if (((uint)exc.ErrorCode) == 0x0000_2019 || ((uint)exc.ErrorCode) == 0x8007_00AA)
+                    if (exc.ErrorCode == 0x0000_2019 || exc.ErrorCode == 0x8007_00AA)
                     {
                         Thread.Sleep(100);
                         shouldRepeat = true;
@@ -618,7 +618,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 }
                 catch (DeviceException exc)
                 {
-                    if (((uint)exc.ErrorCode) == 0x0000_2019 || ((uint)exc.ErrorCode) == 0x8007_00AA)
+                    if (exc.ErrorCode == 0x0000_2019 || exc.ErrorCode == 0x8007_00AA)
                     {
                         Thread.Sleep(100);
                         shouldRepeat = true;
@@ -660,7 +660,7 @@ namespace BELNEREN.Core.Models.CameraCapture
                 }
                 catch (DeviceException exc)
                 {
-                    if ((uint)exc.ErrorCode == 0x0000_2019 || (uint)exc.ErrorCode == 0x8007_00AA)
+                    if (exc.ErrorCode == 0x0000_2019 || exc.ErrorCode == 0x8007_00AA)
                     {
                         Thread.Sleep(100);
                         shouldRepeat = true;

@@ -474,7 +474,7 @@ namespace BELNEREN.Core.Models.CameraCapture
             {
                 if ((capture as CameraCapture)?.InternalInstance is VirtualCameraCapture v)
                 {
-                    Video = v as VirtualCameraCapture;
+                    Video = v;
                     // Read once at construction; seeks are limited to 0..TotalFrames-1, and a
                     // count of 0 blocks all seeks.
                     TotalFrames = Video.VideoFramesCount();

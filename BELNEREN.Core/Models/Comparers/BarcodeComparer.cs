@@ -26,16 +26,16 @@ namespace BELNEREN.Core.Models.Comparers
             {
                 results.TotalPointsInShape = result.ComparisonPoints.Count;
             }
-            var xx =Math.Min(shape.Width,5);
-            var yy =shape.Height/2;
+            var textX =Math.Min(shape.Width,5);
+            var textY =shape.Height/2;
             // Without barcode settings the region is not judged: a hint is drawn and every shape
             // point is left in the result.
             if (belnerenSetting.ShapeBarcodeSettings == null)
             {
-                var toShow1 = captured.Clone();
-                toShow1.Draw("Set barcode settings", xx, yy, Color.Red);
+                var hintImage = captured.Clone();
+                hintImage.Draw("Set barcode settings", textX, textY, Color.Red);
 
-                Preview?.Invoke(source.Clone(), toShow1);
+                Preview?.Invoke(source.Clone(), hintImage);
                 return result;
             }
             var finded = false;
@@ -81,7 +81,7 @@ namespace BELNEREN.Core.Models.Comparers
                 }
             });
             var toShow = captured.Clone();
-            toShow.Draw(barcode, xx, yy, Color.Red);
+            toShow.Draw(barcode, textX, textY, Color.Red);
             Preview?.Invoke(source.Clone(), toShow);
             // The pass or fail outcome becomes a point count: all points on a match, none
             // otherwise. CompareMatching keeps the first min points, and CompareNotMatching keeps
@@ -131,8 +131,7 @@ namespace BELNEREN.Core.Models.Comparers
                     break;
                 }
             }
-            var barcodes = results.Select(x => x.Data).ToList();
-            return barcodes;
+            return results.Select(x => x.Data).ToList();
         }
         public void Dispose() { }
 

@@ -554,9 +554,9 @@ namespace BELNEREN.Core.Models.Image
                                 {
                                     using (System.Drawing.Image image = iImage.SystemImage)
                                     {
-                                        using (ImageScanner images = new ImageScanner())
+                                        using (ImageScanner scanner = new ImageScanner())
                                         {
-                                            List<Symbol> lsymbols = images.Scan(image);
+                                            List<Symbol> lsymbols = scanner.Scan(image);
                                             foreach (Symbol s in lsymbols)
                                             {
                                                 // Results are merged across rotations by their data,
@@ -666,7 +666,7 @@ namespace BELNEREN.Core.Models.Image
                 {
                     if (DataPointer != IntPtr.Zero)
                     {
-                        ushort* white = (ushort*)DataPointer;
+                        ushort* pixels = (ushort*)DataPointer;
                         // The loop walks this image's pixels; adding the shape's offset assumes
                         // this image is already cropped to the shape rectangle.
                         for (int i = 0; i < Width * Height; i++)
@@ -684,13 +684,13 @@ namespace BELNEREN.Core.Models.Image
                             {
                                 if (Channels == 1)
                                 {
-                                    white[i] = v;
+                                    pixels[i] = v;
                                 }
                                 else
                                 {
-                                    white[i * 3] = v;
-                                    white[i * 3 + 1] = v;
-                                    white[i * 3 + 2] = v;
+                                    pixels[i * 3] = v;
+                                    pixels[i * 3 + 1] = v;
+                                    pixels[i * 3 + 2] = v;
                                 }
                             }
                         }
@@ -726,11 +726,11 @@ namespace BELNEREN.Core.Models.Image
                 {
                     if (DataPointer != IntPtr.Zero)
                     {
-                        ushort* white = (ushort*)DataPointer;
+                        ushort* pixels = (ushort*)DataPointer;
 
                         if (capturedImage.DataPointer != IntPtr.Zero)
                         {
-                            ushort* whited = (ushort*)capturedImage.DataPointer;
+                            ushort* capturedPixels = (ushort*)capturedImage.DataPointer;
                             // Both buffers are indexed with this image's Width and Height, so the
                             // captured image must have the same size and channel count.
                             for (int i = 0; i < Width * Height; i++)
@@ -745,18 +745,18 @@ namespace BELNEREN.Core.Models.Image
                                 {
                                     if (Channels == 1)
                                     {
-                                        white[i] = v;
-                                        whited[i] = v;
+                                        pixels[i] = v;
+                                        capturedPixels[i] = v;
                                     }
                                     else
                                     {
-                                        white[i * 3] = v;
-                                        white[i * 3 + 1] = v;
-                                        white[i * 3 + 2] = v;
+                                        pixels[i * 3] = v;
+                                        pixels[i * 3 + 1] = v;
+                                        pixels[i * 3 + 2] = v;
 
-                                        whited[i * 3] = v;
-                                        whited[i * 3 + 1] = v;
-                                        whited[i * 3 + 2] = v;
+                                        capturedPixels[i * 3] = v;
+                                        capturedPixels[i * 3 + 1] = v;
+                                        capturedPixels[i * 3 + 2] = v;
                                     }
                                 }
                             }

@@ -54,12 +54,10 @@ namespace BELNEREN.Core.Models.Image
                 return null;
             }
 
-            var img = new CImage(bound.Width, bound.Height, PixelMaxValue)
+            return new CImage(bound.Width, bound.Height, PixelMaxValue)
             {
                 Image = CImage?.Copy(bound)
             };
-
-            return img;
         }
 
         /// <summary>

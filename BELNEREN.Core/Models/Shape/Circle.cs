@@ -78,9 +78,9 @@ namespace BELNEREN.Core.Models.Shape
             else if (shape is Rectangle)
             {
                 Rectangle rec = shape as Rectangle;
-                var tes = rec.CornersPoints;
+                var corners = rec.CornersPoints;
 
-                foreach (CPoint e in tes)
+                foreach (CPoint e in corners)
                 {
                     if (!Contains(e))
                     {

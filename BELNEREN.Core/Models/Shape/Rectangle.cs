@@ -138,20 +138,20 @@ namespace BELNEREN.Core.Models.Shape
             }
             if (shape is Polygon)
             {
-                Polygon rec = shape as Polygon;
-                foreach (var p in rec.Points)
+                Polygon poly = shape as Polygon;
+                foreach (var p in poly.Points)
                 {
                     if (Contains(p)) return true;
                 }
                 // An empty polygon has no edges to test, and the loop below needs Points[0].
-                if (rec.Points.Count == 0) return false;
+                if (poly.Points.Count == 0) return false;
                 List<CPoint> cs = CornersPoints;
-                var p1 = rec.Points[0];
+                var p1 = poly.Points[0];
                 // p2 keeps the first vertex so the closing edge from the last vertex back to the
                 // first can be tested after the loop.
-                var p2 = rec.Points[0];
+                var p2 = poly.Points[0];
                 bool res = false;
-                foreach (CPoint p in rec.Points.Skip(1))
+                foreach (CPoint p in poly.Points.Skip(1))
                 {
                     // Each polygon edge from p1 to p is tested against the four sides of this
                     // rectangle, taken in corner order from top-left, clockwise.

@@ -622,8 +622,7 @@ namespace BELNEREN.Core.Models.Shape
         {
             var cell = PointCell(point);
             if (DeletedCells == null || DeletedCells.Count == 0) return false;
-            var deleted = DeletedCells.Any(x => x.Row == cell.Row && x.Column == cell.Column);
-            return deleted;
+            return DeletedCells.Any(x => x.Row == cell.Row && x.Column == cell.Column);
         }
 
         public double GetCellArea()
