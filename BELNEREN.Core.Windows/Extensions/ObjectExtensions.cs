@@ -12,8 +12,7 @@ namespace BELNEREN.Core.Windows.Extensions
             // well as a null input.
             try
             {
-                var r = Newtonsoft.Json.JsonConvert.SerializeObject(o);              
-                return r;
+                return Newtonsoft.Json.JsonConvert.SerializeObject(o);
             }
             catch
             {

@@ -33,7 +33,7 @@ namespace BELNEREN.Core.Windows.Helpers
 
             // Takes the first three characters as the drive root, for example "D:\"; this only
             // matches letter drives.
-            return GetTotalFreeSpace(path.Substring(0, 3).ToString());
+            return GetTotalFreeSpace(path.Substring(0, 3));
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ using Session = BELNEREN.Core.Session.Session;
 
 namespace BELNEREN.Tests
 {
-    /// <summary>Core.Windows (003) jobs W1-W4, each run on its own UI thread under Xvfb.</summary>
+    /// <summary>Core.Windows forms and controls, run on one shared UI thread under Xvfb.</summary>
     public class WindowsTests
     {
         private const int Frames = 40;
@@ -97,7 +97,7 @@ namespace BELNEREN.Tests
         private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true)[0];
 
         [Fact]
-        public void W1_DialogSeeksTheVirtualCameraAndPauseStopsIt()
+        public void DialogSeeksTheVirtualCameraAndPauseStopsIt()
         {
             string video = MakeVideo();
             OnUiThread(() =>
@@ -156,7 +156,7 @@ namespace BELNEREN.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void W2_CaptureControlShowsFramesAndItsStatus(bool videoExists)
+        public void CaptureControlShowsFramesAndItsStatus(bool videoExists)
         {
             string video = videoExists ? MakeVideo() : Path.Combine(Path.GetTempPath(), "belneren-missing.avi");
             string still = Path.Combine(Path.GetTempPath(), $"belneren-still-{Guid.NewGuid():N}.png");
@@ -191,7 +191,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void W2_BarcodeCameraListsTheCodesItReads()
+        public void BarcodeCameraListsTheCodesItReads()
         {
             string picture = Path.Combine(Path.GetTempPath(), $"belneren-qr-{Guid.NewGuid():N}.png");
             string video = Path.ChangeExtension(picture, ".avi");
@@ -237,7 +237,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void W3_FrmBaseTextReachesItsHeader()
+        public void FrmBaseTextReachesItsHeader()
         {
             OnUiThread(() =>
             {
@@ -258,7 +258,7 @@ namespace BELNEREN.Tests
         }
 
         [Fact]
-        public void W4_DisposeContentOnlyDisposesEveryChildButNotTheContainer()
+        public void DisposeContentOnlyDisposesEveryChildButNotTheContainer()
         {
             OnUiThread(() =>
             {
@@ -283,7 +283,7 @@ namespace BELNEREN.Tests
         [Theory]
         [InlineData(2, "Sanal kamera EN", RightToLeft.No)]
         [InlineData(3, "Sanal kamera AR", RightToLeft.Yes)]
-        public void W4_FormControlsAreTranslated(int languageId, string title, RightToLeft direction)
+        public void FormControlsAreTranslated(int languageId, string title, RightToLeft direction)
         {
             var language = LanguagesFactory.GetLanguage(languageId);
             language.FilePath.ToXmlFile(new List<LanguageRow> { new LanguageRow("Virtual camera controller", title), new LanguageRow("Name", title + " name") });
